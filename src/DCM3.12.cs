@@ -50,7 +50,7 @@ namespace DraveVia
         SetDelegates(publicDelegates.DimensionHalfSpace,		      new DCM3_dimension_half_space_internal_delegate(con3.dimension_half_space_internal), 	out dimension_half_space, 	  out dimension_half_space_function_pointer);
         SetDelegates(publicDelegates.DimensionSurfaceOrientation,	new DCM3_dimension_surface_orientation_internal_delegate(con3.dimension_surface_orientation_internal), 	out dimension_surface_orientation, out dimension_surface_orientation_function_pointer);
         SetDelegates(publicDelegates.EqualRadiusType,				      new DCM3_equal_radius_type_internal_delegate(con3.equal_radius_type_internal), 		out equal_radius_type, 		    out equal_radius_type_function_pointer);
-        SetDelegates(publicDelegates.GStatus,						          new DCM3_d_status_internal_delegate(con3.d_status_internal), 				  out d_status, 				        out d_status_function_pointer);
+        SetDelegates(publicDelegates.DStatus,						          new DCM3_d_status_internal_delegate(con3.d_status_internal), 				  out d_status, 				        out d_status_function_pointer);
         SetDelegates(publicDelegates.DimensionToComponent,			    new DCM3_dimension_to_component_internal_delegate(con3.dimension_to_component_internal), out dimension_to_component, out dimension_to_component_function_pointer);
         SetDelegates(publicDelegates.DimensionPoint,				      new DCM3_dimension_point_internal_delegate(con3.dimension_point_internal), 			out dimension_point, 			      out dimension_point_function_pointer);
         SetDelegates(publicDelegates.DimensionPointUpdate,			    new DCM3_dimension_point_update_internal_delegate(con3.dimension_point_update_internal), out dimension_point_update, 	out dimension_point_update_function_pointer);

@@ -723,7 +723,7 @@ namespace DraveVia
                 CreateDisposableUnmanagedArrayIfFlagSet<double>(
                                         ref InterpParameters,
                                         BSDataMask.InterpParameters,
-                                        marshaled.periodicity == BSPeriodicity.UnPer ?
+                                        marshaled.periodicity == BSPeriodicity.NonPer ?
                                            marshaled.interp_n : marshaled.interp_n + 1
                                                                );
 
@@ -1387,7 +1387,7 @@ namespace DraveVia
                 // Derive CPN only when the caller has not supplied it. An explicit CPN in the new
                 // mask always wins.
                 bool noCPN = !DataMask.HasFlag(BSDataMask.CPN);
-                bool isDependent = Dependence != BSDependence.Independent;
+                bool isDependent = Dependence != BSDependence.CP;
                 // True when the new mask carries at least one of these four fields. Only the new
                 // mask is tested here; fields filled in from the stored data do not count.
                 bool canComputeCPN =

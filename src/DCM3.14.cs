@@ -1053,13 +1053,21 @@ namespace DraveVia
             /// </summary>
             Deriv2,
             /// <summary>
+            /// Unit first derivative direction
+            /// </summary>
+            Unit,
+            /// <summary>
             /// First derivative direction
             /// </summary>
             Deriv1Dir = 5,
             /// <summary>
             /// First derivative length
             /// </summary>
-            Deriv1Len = 6
+            Deriv1Len = 6,
+            /// <summary>
+            /// No interpolation condition
+            /// </summary>
+            NONE
         }
 
         /// <summary>

@@ -28,6 +28,7 @@ namespace DraveVia {
 		/// </summary>
 		[Flags]
 		public enum GeneratedSurfaceStatus {
+			Ok = 0,
 			UndefinedError = 0x01,
 			InvalidGenerator = 0x02,
 			SweepGeneratorNotG1Continuous = 0x04,

@@ -599,7 +599,7 @@ public partial class DCM3 : IDisposable, ILoggableProduct
 			rv = DCM3_enquire_spline( ds, ptr, ref d.marshaled );
 			// The first enquiry only learns array sizes. Buffers for every field set in the
 			// caller's DataMask are created from those sizes, then the second enquiry fills them.
-			if( rv == BSStatus.Ok )
+			if( rv == BSStatus.OK )
 			{
 				d.CreateEmptyMarshalableDataForAllActiveInMask( spline_data.DataMask, Nodes );
 				rv = DCM3_enquire_spline( ds, ptr, ref d.marshaled );

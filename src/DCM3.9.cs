@@ -20,6 +20,7 @@ namespace DraveVia
                 // Replay needs the reader's DCM, so a reader without one is rejected before any
                 // field is touched.
                 if (reader.DCM == null) throw new InvalidDataException();
+                this.reader = reader;
 
                 //проверка
                 Dictionary<string, bool> dic = new Dictionary<string, bool>();
@@ -422,7 +423,14 @@ namespace DraveVia
 
                 if (dic["DirectedDistance"])
                 {
-                    DirectedDistance = x => (double)reader.ReadFrustum(x);
+                    DirectedDistance = (object x, ref DCM3.Vector y, ref object z) =>
+                    {
+                        object[] obj = { x, y, z };
+                        var ret = reader.ReadFrustum(obj);
+                        y = (DCM3.Vector)obj[1];
+                        z = obj[2];
+                        return (DCM3.DirectedType)ret;
+                    };
                 }
 
                 if (dic["DSatisfiedStatus"])
@@ -451,9 +459,9 @@ namespace DraveVia
 
                 if (dic["Transform"])
                 {
-                    Transform = (x, y, z, a) =>
+                    Transform = (x, y) =>
                     {
-                        reader.ReadFrustum(new object[] { x, y, z, a });
+                        reader.ReadFrustum(new object[] { x, y });
                     };
                 }
 
@@ -466,63 +474,67 @@ namespace DraveVia
 
                 if (dic["SetMinorRadius"])
                 {
-                    SetMinorRadius = x => reader.ReadFrustum(new object[] { x});
+                    SetMinorRadius = (x, y) => reader.ReadFrustum(new object[] { x, y });
                 }
 
                 if (dic["SetHalfAngle"])
                 {
-                    SetHalfAngle = x => reader.ReadFrustum(new object[] { x });
+                    SetHalfAngle = (x, y) => reader.ReadFrustum(new object[] { x, y });
                 }
 
                 if (dic["GStatus"])
                 {
-                    GStatus = (x, y) =>
+                    GStatus = (x, y, z) =>
                     {
-                        reader.ReadFrustum(new object[] { x, y });
+                        reader.ReadFrustum(new object[] { x, y, z });
                     };
                 }
 
                 if (dic["PStatus"])
                 {
-                    PStatus = (x, y) =>
+                    PStatus = (x, y, z) =>
                     {
-                        reader.ReadFrustum(new object[] { x, y });
+                        reader.ReadFrustum(new object[] { x, y, z });
                     };
                 }
 
                 if (dic["NewUnderdefinedStatus"])
                 {
-                    NewUnderdefinedStatus = x => reader.ReadFrustum(new object[] {x});
+                    NewUnderdefinedStatus = (x, y, z) => reader.ReadFrustum(new object[] { x, y, z });
                 }
 
                 if (dic["SweepLimits"])
                 {
-                    SweepLimits = (out double x, out double y) =>
+                    SweepLimits = (out double x, out double y, object z) =>
                     {
-                        object[] obj = { 0, 0 };
-                        reader.ReadFrustum(obj);
+                        object[] obj = { 0.0, 0.0, z };
+                        var ret = reader.ReadFrustum(obj);
                         x = (double)obj[0];
                         y = (double)obj[1];
+                        return (DCM3.ParametricType)ret;
                     };
                 }
 
                 if (dic["SweepEvaluator"])
                 {
-                    SweepEvaluator = (out DCM3.Position x, out DCM3.Vector y, out DCM3.Vector z, out double d, object o) =>
+                    SweepEvaluator = (out DCM3.Position x, out DCM3.Vector y, out DCM3.Vector z, object o, double t) =>
                     {
-                        object[] obj = { null, null, null, 0, o };
-                        var ret = reader.ReadFrustum(obj);
+                        object[] obj = { null, null, null, o, t };
+                        reader.ReadFrustum(obj);
                         x = (DCM3.Position)obj[0];
                         y = (DCM3.Vector)obj[1];
                         z = (DCM3.Vector)obj[2];
-                        d = (double)obj[3];
-                        return (DCM3.EvalResult)ret;
                     };
                 }
 
                 if (dic["SweepDirection"])
                 {
-                    SweepDirection = x => (DCM3.Sense)reader.ReadFrustum(x);
+                    SweepDirection = (out DCM3.Vector x, object y) =>
+                    {
+                        object[] obj = { null, y };
+                        reader.ReadFrustum(obj);
+                        x = (DCM3.Vector)obj[0];
+                    };
                 }
 
                 if (dic["SweepNDiscons"])
@@ -532,55 +544,55 @@ namespace DraveVia
 
                 if (dic["SweepDisconValues"])
                 {
-                    SweepDisconValues = (object x, out double y) =>
+                    SweepDisconValues = (object x, out double[] y) =>
                     {
-                        object[] obj = { x, 0 };
+                        object[] obj = { x, null };
                         reader.ReadFrustum(obj);
-                        y = (double)obj[1];
+                        y = (double[])obj[1];
                     };
                 }
 
                 if (dic["SweepDisconData"])
                 {
-                    SweepDisconData = (out string x, out string y) =>
+                    SweepDisconData = (out DCM3.Position x, out DCM3.Vector y, out DCM3.Vector z, object o, int i, double t, DCM3.DiscontinuitySide s) =>
                     {
-                        object[] obj = { null, null };
+                        object[] obj = { null, null, null, o, i, t, s };
                         reader.ReadFrustum(obj);
-                        x = (string)obj[0];
-                        y = (string)obj[1];
+                        x = (DCM3.Position)obj[0];
+                        y = (DCM3.Vector)obj[1];
+                        z = (DCM3.Vector)obj[2];
                     };
                 }
 
                 if (dic["SpinLimits"])
                 {
-                    SpinLimits = (out double x, out double y) =>
+                    SpinLimits = (out double x, out double y, object z) =>
                     {
-                        object[] obj = { 0, 0 };
-                        reader.ReadFrustum(obj);
+                        object[] obj = { 0.0, 0.0, z };
+                        var ret = reader.ReadFrustum(obj);
                         x = (double)obj[0];
                         y = (double)obj[1];
+                        return (DCM3.ParametricType)ret;
                     };
                 }
 
                 if (dic["SpinEvaluator"])
                 {
-                    SpinEvaluator = (out DCM3.Position x, out DCM3.Vector y, out DCM3.Vector z, out double d, object o) =>
+                    SpinEvaluator = (out DCM3.Position x, out DCM3.Vector y, out DCM3.Vector z, object o, double t) =>
                     {
-                        object[] obj = { null, null, null, 0, o };
-                        var ret = reader.ReadFrustum(obj);
+                        object[] obj = { null, null, null, o, t };
+                        reader.ReadFrustum(obj);
                         x = (DCM3.Position)obj[0];
                         y = (DCM3.Vector)obj[1];
                         z = (DCM3.Vector)obj[2];
-                        d = (double)obj[3];
-                        return (DCM3.EvalResult)ret;
                     };
                 }
 
                 if (dic["SpinAxis"])
                 {
-                    SpinAxis = (out DCM3.Position x, out DCM3.Vector y) =>
+                    SpinAxis = (out DCM3.Position x, out DCM3.Vector y, object z) =>
                     {
-                        object[] obj = { null, null };
+                        object[] obj = { null, null, z };
                         reader.ReadFrustum(obj);
                         x = (DCM3.Position)obj[0];
                         y = (DCM3.Vector)obj[1];
@@ -589,26 +601,25 @@ namespace DraveVia
 
                 if (dic["ParametricCurveLimits"])
                 {
-                    ParametricCurveLimits = (out double x, out double y) =>
+                    ParametricCurveLimits = (out double x, out double y, object z) =>
                     {
-                        object[] obj = { 0, 0 };
-                        reader.ReadFrustum(obj);
+                        object[] obj = { 0.0, 0.0, z };
+                        var ret = reader.ReadFrustum(obj);
                         x = (double)obj[0];
                         y = (double)obj[1];
+                        return (DCM3.ParametricType)ret;
                     };
                 }
 
                 if (dic["ParametricCurveEvaluator"])
                 {
-                    ParametricCurveEvaluator = (out DCM3.Position x, out DCM3.Vector y, double t) =>
+                    ParametricCurveEvaluator = (out DCM3.Position x, out DCM3.Vector y, out DCM3.Vector z, object o, double t) =>
                     {
-                        object[] obj = { null, null };
-                        // Unlike the other evaluators, parameter t is sent in a separate array, so
-                        // only the two outputs are filled in obj and t is recorded as input alone.
-                        var ret = reader.ReadFrustum(obj, new object[] { t });
+                        object[] obj = { null, null, null, o, t };
+                        reader.ReadFrustum(obj);
                         x = (DCM3.Position)obj[0];
                         y = (DCM3.Vector)obj[1];
-                        return (DCM3.eCURVEEVALRESULT)ret;
+                        z = (DCM3.Vector)obj[2];
                     };
                 }
 
@@ -619,90 +630,110 @@ namespace DraveVia
 
                 if (dic["PCurveDisconValues"])
                 {
-                    PCurveDisconValues = (object x, out double t) =>
+                    PCurveDisconValues = (object x, out double[] t) =>
                     {
-                        object[] obj = { x, 0 };
+                        object[] obj = { x, null };
                         reader.ReadFrustum(obj);
-                        t = (double)obj[1];
+                        t = (double[])obj[1];
                     };
                 }
 
                 if (dic["PCurveDisconData"])
                 {
-                    PCurveDisconData = (out string x, out string y) =>
+                    PCurveDisconData = (out DCM3.Position x, out DCM3.Vector y, out DCM3.Vector z, object o, int i, double t, DCM3.DiscontinuitySide s) =>
                     {
-                        object[] obj = { null, null };
+                        object[] obj = { null, null, null, o, i, t, s };
                         reader.ReadFrustum(obj);
-                        x = (string)obj[0];
-                        y = (string)obj[1];
+                        x = (DCM3.Position)obj[0];
+                        y = (DCM3.Vector)obj[1];
+                        z = (DCM3.Vector)obj[2];
                     };
                 }
 
                 if (dic["ParametricCurvePlanar"])
                 {
-                    ParametricCurvePlanar = x => (bool)reader.ReadFrustum(x);
+                    ParametricCurvePlanar = (out DCM3.Position x, out DCM3.Vector y, object z) =>
+                    {
+                        object[] obj = { null, null, z };
+                        var ret = reader.ReadFrustum(obj);
+                        x = (DCM3.Position)obj[0];
+                        y = (DCM3.Vector)obj[1];
+                        return (DCM3.PCurveType)ret;
+                    };
                 }
 
                 if (dic["ParametricSurfaceLimits"])
                 {
-                    ParametricSurfaceLimits = (out double x, out double y, out double z, out double t) =>
+                    ParametricSurfaceLimits = (out DCM3.ParametricType a, out double x, out double y, out DCM3.ParametricType b, out double z, out double t, object o) =>
                     {
-                        object[] obj = { 0, 0, 0, 0 };
+                        object[] obj = { null, 0.0, 0.0, null, 0.0, 0.0, o };
                         reader.ReadFrustum(obj);
-                        x = (double)obj[0];
-                        y = (double)obj[1];
-                        z = (double)obj[2];
-                        t = (double)obj[3];
+                        a = (DCM3.ParametricType)obj[0];
+                        x = (double)obj[1];
+                        y = (double)obj[2];
+                        b = (DCM3.ParametricType)obj[3];
+                        z = (double)obj[4];
+                        t = (double)obj[5];
                     };
                 }
 
                 if (dic["ParametricSurfaceEvaluator"])
                 {
-                    ParametricSurfaceEvaluator = (out DCM3.Position x, out DCM3.Vector y, out DCM3.Vector z, double u, double v, DCM3.Params p, DCM3.Derivative d) =>
+                    ParametricSurfaceEvaluator = (out DCM3.Position x, out DCM3.Vector y, out DCM3.Vector z, out DCM3.Vector a, out DCM3.Vector b, out DCM3.Vector c, object o, double u, double v) =>
                     {
-                        // The enum inputs p and d are cast to int before boxing, so the journal
-                        // stores their numeric values rather than enum boxes.
-                        object[] obj = { null, null, null, u, v, (int)p, (int)d };
-                        var ret = reader.ReadFrustum(obj);
+                        object[] obj = { null, null, null, null, null, null, o, u, v };
+                        reader.ReadFrustum(obj);
                         x = (DCM3.Position)obj[0];
                         y = (DCM3.Vector)obj[1];
                         z = (DCM3.Vector)obj[2];
-                        return (DCM3.eSURFACEEVALRESULT)ret;
+                        a = (DCM3.Vector)obj[3];
+                        b = (DCM3.Vector)obj[4];
+                        c = (DCM3.Vector)obj[5];
                     };
                 }
 
                 if (dic["PSurfNDiscons"])
                 {
-                    PSurfNDiscons = (x,y) => (int)reader.ReadFrustum(x,y);
+                    PSurfNDiscons = (object x, out int u, out int v) =>
+                    {
+                        object[] obj = { x, 0, 0 };
+                        reader.ReadFrustum(obj);
+                        u = (int)obj[1];
+                        v = (int)obj[2];
+                    };
                 }
 
                 if (dic["PSurfDisconValues"])
                 {
-                    PSurfDisconValues = (object x, object y, out double u, out double v) =>
+                    PSurfDisconValues = (object x, out double[] u, out double[] v) =>
                     {
-                        object[] obj = { x, y, 0, 0 };
+                        object[] obj = { x, null, null };
                         reader.ReadFrustum(obj);
-                        u = (double)obj[2];
-                        v = (double)obj[3];
+                        u = (double[])obj[1];
+                        v = (double[])obj[2];
                     };
                 }
 
                 if (dic["PSurfDisconData"])
                 {
-                    PSurfDisconData = (out string x, out string y) =>
+                    PSurfDisconData = (out DCM3.Position x, out DCM3.Vector y, out DCM3.Vector z, out DCM3.Vector a, out DCM3.Vector b, out DCM3.Vector c, object o, int i, int j, double u, double v, DCM3.DiscontinuitySide us, DCM3.DiscontinuitySide vs) =>
                     {
-                        object[] obj = { null, null };
+                        object[] obj = { null, null, null, null, null, null, o, i, j, u, v, us, vs };
                         reader.ReadFrustum(obj);
-                        x = (string)obj[0];
-                        y = (string)obj[1];
+                        x = (DCM3.Position)obj[0];
+                        y = (DCM3.Vector)obj[1];
+                        z = (DCM3.Vector)obj[2];
+                        a = (DCM3.Vector)obj[3];
+                        b = (DCM3.Vector)obj[4];
+                        c = (DCM3.Vector)obj[5];
                     };
                 }
 
                 if (dic["SplineChanged"])
                 {
-                    SplineChanged = (x, y, z) =>
+                    SplineChanged = x =>
                     {
-                        reader.ReadFrustum(new object[] { x, y, z });
+                        reader.ReadFrustum(new object[] { x });
                     };
                 }
 
@@ -713,29 +744,17 @@ namespace DraveVia
 
                 if (dic["SplineUpdate"])
                 {
-                    SplineUpdate = x => { reader.ReadFrustum(new object[] { x }); };
+                    SplineUpdate = (x, y) => { reader.ReadFrustum(new object[] { x, y }); };
                 }
 
                 if (dic["EquationConstantValue"])
                 {
-                    EquationConstantValue = (out string v, string id) =>
-                    {
-                        // The string id is an input in slot 1, and slot 0 receives the replayed
-                        // string value.
-                        object[] obj = { null, id };
-                        reader.ReadFrustum(obj);
-                        v = (string)obj[0];
-                    };
+                    EquationConstantValue = x => (double)reader.ReadFrustum(new object[] { x });
                 }
 
                 if (dic["EquationCoefficientValue"])
                 {
-                    EquationCoefficientValue = (out string v, string id) =>
-                    {
-                        object[] obj = { null, id };
-                        reader.ReadFrustum(obj);
-                        v = (string)obj[0];
-                    };
+                    EquationCoefficientValue = (x, y, z) => (double)reader.ReadFrustum(new object[] { x, y, z });
                 }
 
                 if (dic["VariableStartValue"])
@@ -753,25 +772,28 @@ namespace DraveVia
 
                 if (dic["VariableAngleValue"])
                 {
-                    VariableAngleValue = (x, y) =>
+                    VariableAngleValue = (object x, out double y) =>
                     {
-                        reader.ReadFrustum(new object[] { x,y });
+                        object[] obj = { x, 0.0 };
+                        var ret = reader.ReadFrustum(obj);
+                        y = (double)obj[1];
+                        return (DCM3.VariableAngleReturn)ret;
                     };
                 }
 
                 if (dic["EStatus"])
                 {
-                    EStatus = (x, y) =>
+                    EStatus = (x, y, z) =>
                     {
-                        reader.ReadFrustum(new object[] { x, y });
+                        reader.ReadFrustum(new object[] { x, y, z });
                     };
                 }
 
                 if (dic["VStatus"])
                 {
-                    VStatus = (x, y, z,a) =>
+                    VStatus = (x, y, z) =>
                     {
-                        reader.ReadFrustum(new object[] { x, y, z, a });
+                        reader.ReadFrustum(new object[] { x, y, z });
                     };
                 }
 
@@ -782,57 +804,56 @@ namespace DraveVia
 
                 if (dic["EquationDerivativeValue"])
                 {
-                    EquationDerivativeValue = (out string v) =>
+                    EquationDerivativeValue = (object x, object y, object z, out double v) =>
                     {
-                        object[] obj = { null };
-                        reader.ReadFrustum(obj);
-                        v = (string)obj[0];
+                        object[] obj = { x, y, z, 0.0 };
+                        var ret = reader.ReadFrustum(obj);
+                        v = (double)obj[3];
+                        return (DCM3.EquationStatus)ret;
                     };
                 }
 
                 if (dic["EquationResidual"])
                 {
-                    EquationResidual = (out double x) =>
+                    EquationResidual = (object x, out double y) =>
                     {
-                        // The placeholder is an int 0, so the replay must overwrite slot 0 with a
-                        // double before the cast.
-                        object[] obj = { 0 };
-                        reader.ReadFrustum(obj);
-                        x = (double)obj[0];
+                        // Slot 0 carries the input and slot 1 receives the residual; the replayed
+                        // result is the equation status.
+                        object[] obj = { x, 0.0 };
+                        var ret = reader.ReadFrustum(obj);
+                        y = (double)obj[1];
+                        return (DCM3.EquationStatus)ret;
                     };
                 }
 
                 if (dic["ErasedNode"])
                 {
-                    ErasedNode = (object x, object y, PART z) => reader.ReadFrustum(new object[] { x, y, z });
+                    ErasedNode = (x, y) => reader.ReadFrustum(new object[] { x, y });
                 }
 
                 if (dic["AbortContinue"])
                 {
-                    // The last callbacks are bound as a method group, so ReadFrustum must have an
-                    // overload whose signature matches each delegate type exactly, or this line
-                    // fails to compile.
-                    AbortContinue = reader.ReadFrustum;
+                    AbortContinue = (x, y) => (DCM3.AbortResponse)reader.ReadFrustum(new object[] { x, y });
                 }
 
                 if (dic["AbortStop"])
                 {
-                    AbortStop = reader.ReadFrustum;
+                    AbortStop = (x, y) => (DCM3.AbortResponse)reader.ReadFrustum(new object[] { x, y });
                 }
 
                 if (dic["ParametricRegenerate"])
                 {
-                    ParametricRegenerate = reader.ReadFrustum;
+                    ParametricRegenerate = x => reader.ReadFrustum(new object[] { x });
                 }
 
                 if (dic["IntegrationDebugMessage"])
                 {
-                    IntegrationDebugMessage = reader.ReadFrustum;
+                    IntegrationDebugMessage = (x, y, z, a) => reader.ReadFrustum(new object[] { x, y, z, a });
                 }
 
                 if (dic["RunMultipleTasks"])
                 {
-                    RunMultipleTasks = reader.ReadFrustum;
+                    RunMultipleTasks = (x, y) => (DCM3.FOutcome)reader.ReadFrustum(new object[] { x, y });
                 }
             }
         }
