@@ -114,6 +114,7 @@ static void erase_node(dcm_system *s, dcm_node *n)
     free(n->label);
     free(n->pattern);
     free(n->terms);
+    free(n->biases);
     free(n);
 }
 
@@ -198,6 +199,7 @@ EXPORT dcm_system *DCM3_new_dimension_system2(void *ap, double res_linear, doubl
     s->ap = ap;
     s->res_linear = res_linear;
     s->size = size;
+    stub_default_options(s);
     return s;
 }
 
@@ -219,6 +221,7 @@ EXPORT void DCM3_delete_dimension_system(dcm_system *s)
         free(n->label);
         free(n->pattern);
         free(n->terms);
+        free(n->biases);
         free(n);
     }
     if (s->journal_file != NULL)
@@ -650,16 +653,16 @@ EXPORT int DCM3_get_d_of_v(dcm_system *s, void *vn, void **dna, void **ada)
 
 /* ---------------------------------------------------------------- journal and debug transmit */
 
+/* JournalOptions: Off (0) or no file switches the journal off; any other option switches it on. */
 EXPORT int DCM3_journal_by_name(dcm_system *s, const char *file_name, int options, int p_segs)
 {
-    (void)options;
     (void)p_segs;
     if (s == NULL)
         return DCM_FALSE;
     if (s->journal_file != NULL)
         fclose(s->journal_file);
     s->journal_file = NULL;
-    if (file_name == NULL || file_name[0] == '\0')
+    if (options == 0 || file_name == NULL || file_name[0] == '\0')
         return DCM_TRUE;
     s->journal_file = fopen(file_name, "w");
     if (s->journal_file == NULL)
@@ -670,12 +673,11 @@ EXPORT int DCM3_journal_by_name(dcm_system *s, const char *file_name, int option
 
 EXPORT int DCM3_journal_by_ptr(dcm_system *s, dcm_file *fp, int options, int p_segs)
 {
-    (void)options;
     (void)p_segs;
     if (s == NULL)
         return DCM_FALSE;
-    s->journal_by_ptr = fp != NULL;
-    if (fp == NULL)
+    s->journal_by_ptr = options != 0 && fp != NULL;
+    if (!s->journal_by_ptr)
         return DCM_TRUE;
     s->journal_ptr = *fp;
     ENTER(s);

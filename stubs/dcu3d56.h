@@ -54,6 +54,13 @@ enum {
 
 typedef struct dcm_node dcm_node;
 
+/* A bias on a node: its type, value and, for geometry, the component biased. */
+typedef struct {
+    int type;
+    double value;
+    int component;
+} dcm_bias;
+
 /* One term of an equation: a variable and its coefficient, given as a pointer or a value. */
 typedef struct {
     dcm_node *v;
@@ -77,6 +84,8 @@ struct dcm_node {
     int has_constant;
     dcm_term *terms;     /* of an equation */
     int n_terms;
+    dcm_bias *biases;
+    int n_biases;
     void *ev;            /* kept by evaluate.c */
     void *bs;            /* kept by spline.c */
     dcm_node *next;
@@ -89,6 +98,9 @@ typedef struct {
     int (*fflush_function)(void *stream);
 } dcm_file;
 
+/* The number of keys of the option table in settings.c. */
+#define OPTION_KEYS 13
+
 typedef struct {
     void *ap;
     double res_linear;
@@ -100,6 +112,9 @@ typedef struct {
     FILE *journal_file;
     dcm_file journal_ptr;
     int journal_by_ptr;
+    int options[OPTION_KEYS];   /* kept by settings.c */
+    int data_checking;
+    int bias_in_use;
     void *ev;            /* kept by evaluate.c */
 } dcm_system;
 
@@ -109,6 +124,9 @@ void stub_journal(dcm_system *s, const char *call);
 
 /* The node at p when s holds one (of the given kind, or any kind for -1), else NULL. */
 dcm_node *stub_find(dcm_system *s, void *p, int kind);
+
+/* Sets the options of a new system to their defaults. */
+void stub_default_options(dcm_system *s);
 
 /* Called before a node is freed, so each part can drop what it keeps for it. */
 void ev_node_erased(dcm_system *s, dcm_node *n);
