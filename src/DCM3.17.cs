@@ -72,14 +72,6 @@ namespace DraveVia
             GC.SuppressFinalize(this);
         }
 
-        public partial struct FrustumDelegates : IJournible
-        {
-            /// <summary>
-            /// The journal that ReadXml replays answers from, for the replay helpers.
-            /// </summary>
-            internal JournalXmlReader reader;
-        }
-
         #region Biases
 
         public Outcome AddBias(object gn, Bias b, double d, BiasComponent bc)

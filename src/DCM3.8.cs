@@ -655,6 +655,12 @@ namespace DraveVia
         /// </summary>
         public partial struct FrustumDelegates : IJournible
         {
+            /// <summary>
+            /// The journal that ReadXml replays answers from, for the replay helpers of DCM3.10.
+            /// Not public, because the journal walks the public fields.
+            /// </summary>
+            internal JournalXmlReader reader;
+
             #region Generic entity delegates
 
             /// <summary>
