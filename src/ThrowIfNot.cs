@@ -231,12 +231,12 @@ namespace DraveVia {
 				arrayLengths.SurfaceDataMask.HasFlag(DCM3.BSSurfaceDataMask.VCPN)) {
 				if (bsSurfaceData.SurfaceDataMask.HasFlag(DCM3.BSSurfaceDataMask.CPVectors)) {
 					NullAndLengthsDiffer(
-						bsSurfaceData.UCPN*bsSurfaceData.VCPN*3,
+						arrayLengths.UCPN*arrayLengths.VCPN*3,
 						new Array[] {bsSurfaceData.CPVectors});
 				}
 				if (bsSurfaceData.SurfaceDataMask.HasFlag(DCM3.BSSurfaceDataMask.CPWeights)) {
 					NullAndLengthsDiffer(
-						bsSurfaceData.UCPN*bsSurfaceData.VCPN,
+						arrayLengths.UCPN*arrayLengths.VCPN,
 						new Array[] {bsSurfaceData.CPWeights});
 				}
 			}
@@ -244,14 +244,14 @@ namespace DraveVia {
 				arrayLengths.SurfaceDataMask.HasFlag(DCM3.BSSurfaceDataMask.UDegree) &&
 				bsSurfaceData.SurfaceDataMask.HasFlag(DCM3.BSSurfaceDataMask.UKnotVector)) {
 				NullAndLengthsDiffer(
-					bsSurfaceData.UCPN+bsSurfaceData.UDegree+1,
+					arrayLengths.UCPN+arrayLengths.UDegree+1,
 					new Array[] {bsSurfaceData.UKnotVector});
 			}
 			if (arrayLengths.SurfaceDataMask.HasFlag(DCM3.BSSurfaceDataMask.VCPN) &&
 				arrayLengths.SurfaceDataMask.HasFlag(DCM3.BSSurfaceDataMask.VDegree) &&
 				bsSurfaceData.SurfaceDataMask.HasFlag(DCM3.BSSurfaceDataMask.VKnotVector)) {
 				NullAndLengthsDiffer(
-					bsSurfaceData.VCPN+bsSurfaceData.VDegree+1,
+					arrayLengths.VCPN+arrayLengths.VDegree+1,
 					new Array[] {bsSurfaceData.VKnotVector});
 			}
 		}
