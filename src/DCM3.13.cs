@@ -179,6 +179,10 @@ namespace DraveVia
                     gensurf_data.Direction.Y = dir[1];
                     gensurf_data.Direction.Z = dir[2];
                 }
+                if (gensurf_data.GenSurfDataMask.HasFlag(GeneratedSurfaceDataMask.Basepoint))
+                {
+                    gensurf_data.Basepoint = new Vector(marshaled.basepoint);
+                }
                 if (gensurf_data.GenSurfDataMask.HasFlag(GeneratedSurfaceDataMask.GeneratorBS))
                 {
                     // make sure the BS is external-up-to-date!
