@@ -17,119 +17,67 @@ enum {
     G_LINEAR_PATTERN, G_PATTERN_ARRAY, G_CIRCULAR_PATTERN, G_SWEEP_SPLINE_SURFACE, G_TYPES
 };
 
-/* DType: the types measured */
-#define D_DISTANCE 0
-#define D_ANGLE 1
-#define D_RADIUS 3
-#define D_MAJOR_RADIUS 10
-#define D_MINOR_RADIUS 11
-
+/* DType */
+enum { D_DISTANCE = 0, D_ANGLE = 1, D_RADIUS = 3, D_MAJOR_RADIUS = 10, D_MINOR_RADIUS = 11 };
 /* GNodeStatus */
-#define G_UNKNOWN 0
-#define G_FIXED 1
-#define G_NOT_CHANGED 7
-
-/* DNodeStatus (Unknown is 0 as in GNodeStatus) */
-#define D_NOT_SOLVED 9
-#define D_SOLVED 10
-
+enum { G_UNKNOWN = 0, G_FIXED = 1, G_NOT_CHANGED = 7 };
+/* DNodeStatus (its Unknown is 0, as in GNodeStatus) */
+enum { D_NOT_SOLVED = 9, D_SOLVED = 10 };
 /* SatisfiedStatus */
-#define SAT_INVALID_RESOLUTION 0
-#define SAT_NOT_SATISFIED 1
-#define SAT_UNSUPPORTED_TYPE 2
-#define SAT_SATISFIED 3
-#define SAT_NOT_CHECKED 4
-
+enum { SAT_INVALID_RESOLUTION, SAT_NOT_SATISFIED, SAT_UNSUPPORTED_TYPE, SAT_SATISFIED, SAT_NOT_CHECKED };
 /* MeasuredStatus */
-#define MEAS_UNSUPPORTED_TYPE 0
-#define MEAS_CANNOT_MEASURE 1
-#define MEAS_MEASURED 2
-
+enum { MEAS_UNSUPPORTED_TYPE, MEAS_CANNOT_MEASURE, MEAS_MEASURED };
 /* UnderdefinedGStatus */
-#define POSITION_UNDERDEFINED 0x10
-
+enum { POSITION_UNDERDEFINED = 0x10 };
 /* TransformStatus */
-#define NON_IDENTITY_TRANSFORM 0x01
-#define NON_ZERO_RADIUS_OFFSET 0x02
-#define NON_ZERO_MINOR_RADIUS_OFFSET 0x04
-#define NON_ZERO_HALF_ANGLE_OFFSET 0x08
-#define NON_ZERO_PATTERN_VALUE_OFFSET 0x10
-
-/* AbortCode, AbortResponse */
-#define STARTING_NUMERICAL_SOLVING 0
-#define ABORT_NOW 0
-
+enum {
+    NON_IDENTITY_TRANSFORM = 0x01, NON_ZERO_RADIUS_OFFSET = 0x02, NON_ZERO_MINOR_RADIUS_OFFSET = 0x04,
+    NON_ZERO_HALF_ANGLE_OFFSET = 0x08, NON_ZERO_PATTERN_VALUE_OFFSET = 0x10
+};
+/* AbortCode */
+enum { STARTING_NUMERICAL_SOLVING = 0 };
+/* AbortResponse */
+enum { ABORT_NOW = 0 };
 /* SolveType */
-#define SOLVE_FULL 0
-#define SOLVE_INCREMENTAL 1
-
+enum { SOLVE_FULL, SOLVE_INCREMENTAL };
 /* DebugMessageType */
-#define UNREGISTERED_FRUSTUM_FUNCTION 0
-
+enum { UNREGISTERED_FRUSTUM_FUNCTION = 0 };
 /* DiscontinuitySide */
-#define SIDE_LOWER 0
-#define SIDE_UPPER 1
-#define NO_DISCONTINUITY 2
-
-/* EType, EquationStatus, VariableAngleReturn */
-#define E_LINEAR 0
-#define E_NON_LINEAR 1
-#define E_LINEAR_INEQUALITY 2
-#define EQUATION_OK 0
-#define ANGLE_VALUE 1
-
+enum { SIDE_LOWER, SIDE_UPPER, NO_DISCONTINUITY };
+/* EType */
+enum { E_LINEAR, E_NON_LINEAR, E_LINEAR_INEQUALITY };
+/* EquationStatus */
+enum { EQUATION_OK = 0 };
+/* VariableAngleReturn */
+enum { ANGLE_VALUE = 1 };
 /* TaskOutcome */
-#define TASK_OK 0
-#define TASK_INVALID 1
-
+enum { TASK_OK, TASK_INVALID };
 /* DragTransformation */
-#define DRAG_AXIAL_ROTATION 1
-#define DRAG_DO_NOT_MOVE 7
-
+enum { DRAG_AXIAL_ROTATION = 1, DRAG_DO_NOT_MOVE = 7 };
 /* DragResult */
-#define DRAG_SUCCEEDED 0
-#define DRAG_FAILED 1
-
+enum { DRAG_SUCCEEDED, DRAG_FAILED };
 /* MAndEOutcome */
-#define SOLVED_EXACTLY 0
-#define MOVE_FAILED 2
-
+enum { SOLVED_EXACTLY = 0, MOVE_FAILED = 2 };
 /* UndoMode */
-#define UNDO_PREVIOUS 1
-
+enum { UNDO_PREVIOUS = 1 };
 /* ConsbalStatus */
-#define CONSBAL_COMPLETED 0
-#define CONSBAL_NOT_EVALUATED 2
-
-/* OverdefinedRegionsReturn, OverdefinedRegionType, OverdefinedDStatus, PieceType */
-#define REGIONS_NOT_EVALUATED 0
-#define NOT_OVERDEFINED 1
-#define OVERDEFINED 2
-#define REGION_GENERAL 2
-#define OTHER_OVERDEFINED 0x1
-#define PIECE_D_NODE 0
-
+enum { CONSBAL_COMPLETED = 0, CONSBAL_NOT_EVALUATED = 2 };
+/* OverdefinedRegionsReturn */
+enum { REGIONS_NOT_EVALUATED, NOT_OVERDEFINED, OVERDEFINED };
+/* OverdefinedRegionType */
+enum { REGION_GENERAL = 2 };
+/* OverdefinedDStatus */
+enum { OTHER_OVERDEFINED = 0x1 };
+/* PieceType */
+enum { PIECE_D_NODE = 0 };
 /* DOFResultStatus */
-#define DOF_NOT_EVALUATED 0
-#define DOF_UNKNOWN 1
-#define DOF_SUCCEED 2
-
+enum { DOF_NOT_EVALUATED, DOF_UNKNOWN, DOF_SUCCEED };
 /* RigidityInfo */
-#define RIGIDITY_NOT_EVALUATED 0
-#define NOT_RIGID 1
-#define RIGID_TO_FIXED 2
-#define RIGIDITY_UNKNOWN 3
-
+enum { RIGIDITY_NOT_EVALUATED, NOT_RIGID, RIGID_TO_FIXED, RIGIDITY_UNKNOWN };
 /* CheckResult */
-#define CHECK_POSSIBLE 0
-#define CHECK_UNKNOWN 1
-#define CHECK_NOT_POSSIBLE 2
-#define CHECK_NOT_EVALUATED 3
-
+enum { CHECK_POSSIBLE, CHECK_UNKNOWN, CHECK_NOT_POSSIBLE, CHECK_NOT_EVALUATED };
 /* ChiralityStatus */
-#define CHIRALITY_NOT_EVALUATED 0
-#define NOT_CHANGEABLE 1
-#define CHANGEABLE 2
+enum { CHIRALITY_NOT_EVALUATED, NOT_CHANGEABLE, CHANGEABLE };
 
 /* The changes a move can ask of a geometry. */
 enum { CH_NONE, CH_TRANSFORM, CH_RADIUS, CH_MINOR_RADIUS, CH_HALF_ANGLE, CH_PATTERN_VALUE, CH_OTHER };
@@ -206,7 +154,8 @@ typedef struct {
     double min, max;
     int measured;               /* d, r, e: MeasuredStatus */
     double measure;             /* d, r: the measure; e: the residual */
-    int dim_to[3];              /* d, r: per geometry end, the answers about it */
+    /* d, r: for each of its geometries, the answers about it */
+    int dim_to[3];
     double help_point[3][3];
     int has_help_point[3];
     double help_parameter[3], help_u[3], help_v[3];
@@ -215,7 +164,7 @@ typedef struct {
 typedef struct {
     int evaluated;
     unsigned long long signature;  /* of the model at the last evaluation */
-    int tasks;                  /* geometry tasks of the running evaluation; its address is the task manager */
+    int tasks;                  /* tasks of the running evaluation; its address is the task manager */
     char reported[FN_COUNT];    /* missing callbacks reported in this evaluation */
 } ev_system;
 
@@ -304,7 +253,8 @@ static void multiply(double *r, const double *a, const double *b)
     double m[16];
     for (int i = 0; i < 4; i++)
         for (int j = 0; j < 4; j++)
-            m[i * 4 + j] = a[i * 4] * b[j] + a[i * 4 + 1] * b[4 + j] + a[i * 4 + 2] * b[8 + j] + a[i * 4 + 3] * b[12 + j];
+            m[i * 4 + j] = a[i * 4] * b[j] + a[i * 4 + 1] * b[4 + j] + a[i * 4 + 2] * b[8 + j] +
+                           a[i * 4 + 3] * b[12 + j];
     memcpy(r, m, sizeof m);
 }
 
@@ -377,13 +327,13 @@ static int solve_type(dcm_system *s)
     return evaluated(s) && ((ev_system *)s->ev)->signature == model_signature(s) ? SOLVE_INCREMENTAL : SOLVE_FULL;
 }
 
-/* Whether a dimension, radius or parameter hangs on geometry g. */
+/* Whether a dimension or radius touches geometry g, or a parameter on g. */
 static int touched(dcm_system *s, dcm_node *g)
 {
     for (dcm_node *m = s->first; m != NULL; m = m->next)
-        if ((m->kind == KIND_D || m->kind == KIND_R || m->kind == KIND_P) &&
-            (m->g[0] == g || m->g[1] == g || m->g[2] == g))
-            return 1;
+        for (int k = 0; k < 3 && (m->kind == KIND_D || m->kind == KIND_R); k++)
+            if (m->g[k] != NULL && (m->g[k] == g || (m->g[k]->kind == KIND_P && m->g[k]->g[0] == g)))
+                return 1;
     return 0;
 }
 
@@ -440,7 +390,7 @@ static int measure(int dtype, ev_node *a, ev_node *b, double *m)
         unit(u, a->dir);
         unit(v, b->dir);
         cross(c, u, v);
-        if (dot(c, c) > 1.0e-20)
+        if (dot(c, c) > 1.0e-12)
             return MEAS_CANNOT_MEASURE;
         *m = fabs(to_plane(b->pos, a->pos, a->dir));
     } else {
@@ -517,7 +467,8 @@ static void curve_discontinuities(dcm_system *s, void *ag, int first, const char
 static int read_swept(dcm_system *s, ev_node *e, void *ag)
 {
     int sweep = e->type == G_SWEEP_SURFACE;
-    int limits = sweep ? FN_SWEEP_LIMITS : FN_SPIN_LIMITS, evaluator = sweep ? FN_SWEEP_EVALUATOR : FN_SPIN_EVALUATOR;
+    int limits = sweep ? FN_SWEEP_LIMITS : FN_SPIN_LIMITS;
+    int evaluator = sweep ? FN_SWEEP_EVALUATOR : FN_SPIN_EVALUATOR;
     double lo, hi, end[3], p1[3], p2[3], axis_point[3];
     int ok = need(s, limits, sweep ? "sweep_limits" : "spin_limits") &
              need(s, evaluator, sweep ? "sweep_evaluator" : "spin_evaluator");
@@ -566,8 +517,9 @@ static int read_parametric_surface(dcm_system *s, ev_node *e, void *ag)
           need(s, FN_PARAMETRIC_SURFACE_EVALUATOR, "parametric_surface_evaluator")))
         return 0;
     CALL(s, FN_PARAMETRIC_SURFACE_LIMITS, fn_surface_limits)(&u_type, &u_lo, &u_hi, &v_type, &v_lo, &v_hi, ag);
-    CALL(s, FN_PARAMETRIC_SURFACE_EVALUATOR, fn_surface_evaluator)(e->pos, d[1], d[2], d[3], d[4], d[5], ag, u_lo, v_lo);
-    CALL(s, FN_PARAMETRIC_SURFACE_EVALUATOR, fn_surface_evaluator)(d[0], d[1], d[2], d[3], d[4], d[5], ag, u_hi, v_hi);
+    fn_surface_evaluator evaluate = CALL(s, FN_PARAMETRIC_SURFACE_EVALUATOR, fn_surface_evaluator);
+    evaluate(e->pos, d[1], d[2], d[3], d[4], d[5], ag, u_lo, v_lo);
+    evaluate(d[0], d[1], d[2], d[3], d[4], d[5], ag, u_hi, v_hi);
     e->has_pos = 1;
     if (s->fn[FN_PSURF_N_DISCONS] != NULL)
         CALL(s, FN_PSURF_N_DISCONS, fn_surface_n_discons)(ag, &nu, &nv);
@@ -575,16 +527,18 @@ static int read_parametric_surface(dcm_system *s, ev_node *e, void *ag)
         return 1;
     double *u = calloc((size_t)(nu > 0 ? nu : 1), sizeof *u), *v = calloc((size_t)(nv > 0 ? nv : 1), sizeof *v);
     CALL(s, FN_PSURF_DISCON_VALUES, fn_surface_discon_values)(ag, u, v);
-    /* The data on each side of each discontinuity in u at the lower v limit, and the other way. */
+    /*
+     * The data on each side of each discontinuity in u, at the lower v limit, then of each in v at
+     * the lower u limit; the index in the other direction is -1.
+     */
     if (need(s, FN_PSURF_DISCON_DATA, "psurf_discon_data")) {
-        for (int side = SIDE_LOWER; side <= SIDE_UPPER; side++) {
-            for (int i = 0; i < nu; i++)
-                CALL(s, FN_PSURF_DISCON_DATA, fn_surface_discon_data)(d[0], d[1], d[2], d[3], d[4], d[5], ag, i, -1,
-                                                                      u[i], v_lo, side, NO_DISCONTINUITY);
-            for (int j = 0; j < nv; j++)
-                CALL(s, FN_PSURF_DISCON_DATA, fn_surface_discon_data)(d[0], d[1], d[2], d[3], d[4], d[5], ag, -1, j,
-                                                                      u_lo, v[j], NO_DISCONTINUITY, side);
-        }
+        fn_surface_discon_data data = CALL(s, FN_PSURF_DISCON_DATA, fn_surface_discon_data);
+        for (int i = 0; i < nu; i++)
+            for (int side = SIDE_LOWER; side <= SIDE_UPPER; side++)
+                data(d[0], d[1], d[2], d[3], d[4], d[5], ag, i, -1, u[i], v_lo, side, NO_DISCONTINUITY);
+        for (int j = 0; j < nv; j++)
+            for (int side = SIDE_LOWER; side <= SIDE_UPPER; side++)
+                data(d[0], d[1], d[2], d[3], d[4], d[5], ag, -1, j, u_lo, v[j], NO_DISCONTINUITY, side);
     }
     free(u);
     free(v);
@@ -693,8 +647,8 @@ static void read_geometry(dcm_system *s, dcm_node *g)
 static void read_dimension(dcm_system *s, dcm_node *d)
 {
     ev_node *e = node_ev(d);
-    void *ad = d->app, *gn;
-    double dir[3], multipliers[3], t;
+    void *ad = d->app, *gn = NULL;
+    double dir[3], multipliers[3], t = 0.0;
     int ends = ends_of(d);
     int ok = need(s, FN_DIMENSION_TYPE, "dimension_type") & need(s, FN_DIMENSION_VALUE, "dimension_value");
     if (ok) {
@@ -724,7 +678,8 @@ static void read_dimension(dcm_system *s, dcm_node *d)
             CALL(s, FN_DIMENSION_HALF_SPACE, fn_of_pair)(ad, ag);
         if (s->fn[FN_EQUAL_RADIUS_TYPE] != NULL)
             CALL(s, FN_EQUAL_RADIUS_TYPE, fn_of_pair)(ad, ag);
-        if ((e->has_help_point[k] = s->fn[FN_DIMENSION_POINT] != NULL))
+        e->has_help_point[k] = s->fn[FN_DIMENSION_POINT] != NULL;
+        if (e->has_help_point[k])
             CALL(s, FN_DIMENSION_POINT, fn_help_point)(e->help_point[k], ad, ag);
         if (s->fn[FN_DIMENSION_PARAMETER] != NULL)
             e->help_parameter[k] = CALL(s, FN_DIMENSION_PARAMETER, fn_help_parameter)(ad, ag);
@@ -773,7 +728,8 @@ static void read_equation(dcm_system *s, dcm_node *n)
             e->measured = MEAS_MEASURED;
         if (need(s, FN_EQUATION_DERIVATIVE_VALUE, "equation_derivative_value"))
             for (int i = 0; i < n->n_terms; i++)
-                CALL(s, FN_EQUATION_DERIVATIVE_VALUE, fn_derivative)(ae, n->terms[i].v->app, n->terms[i].coefficient, &df);
+                CALL(s, FN_EQUATION_DERIVATIVE_VALUE, fn_derivative)(ae, n->terms[i].v->app,
+                                                                     n->terms[i].coefficient, &df);
         return;
     }
     e->measure = c;
@@ -802,10 +758,26 @@ static void report_status(dcm_system *s, int slot, dcm_node *n, int *old_status,
     *old_status = new_status;
 }
 
+/* Nothing moves the help points and parameters of a dimension: they go back as answered. */
+static void hand_back_help(dcm_system *s, dcm_node *d)
+{
+    ev_node *e = node_ev(d);
+    for (int k = 0; k < ends_of(d); k++) {
+        void *ad = d->app, *ag = d->g[k]->app;
+        if (e->has_help_point[k] && s->fn[FN_DIMENSION_POINT_UPDATE] != NULL)
+            CALL(s, FN_DIMENSION_POINT_UPDATE, fn_help_point_update)(e->help_point[k], ad, ag);
+        if (s->fn[FN_DIMENSION_PARAMETER] != NULL && s->fn[FN_DIMENSION_PARAMETER_UPDATE] != NULL)
+            CALL(s, FN_DIMENSION_PARAMETER_UPDATE, fn_help_parameter_update)(e->help_parameter[k], ad, ag);
+        if (s->fn[FN_DIMENSION_PARAMETERS] != NULL && s->fn[FN_DIMENSION_PARAMETERS_UPDATE] != NULL)
+            CALL(s, FN_DIMENSION_PARAMETERS_UPDATE, fn_help_parameters_update)(e->help_u[k], e->help_v[k],
+                                                                               ad, ag);
+    }
+}
+
 static void report(dcm_system *s, dcm_node *n)
 {
     ev_node *e = node_ev(n);
-    int satisfied;
+    int satisfied, slot;
     switch (n->kind) {
     case KIND_G:
         report_status(s, FN_G_STATUS, n, &e->status, n->fixed ? G_FIXED : G_NOT_CHANGED);
@@ -814,31 +786,20 @@ static void report(dcm_system *s, dcm_node *n)
         break;
     case KIND_P:
     case KIND_V:
-        report_status(s, n->kind == KIND_P ? FN_P_STATUS : FN_V_STATUS, n, &e->status, n->fixed ? G_FIXED : G_NOT_CHANGED);
+        report_status(s, n->kind == KIND_P ? FN_P_STATUS : FN_V_STATUS, n, &e->status,
+                      n->fixed ? G_FIXED : G_NOT_CHANGED);
         break;
-    case KIND_D:
-    case KIND_R:
-    case KIND_E:
-        /* Nothing moves the help points and parameters: they go back as answered. */
-        for (int k = 0; n->kind != KIND_E && k < ends_of(n); k++) {
-            void *ad = n->app, *ag = n->g[k]->app;
-            if (e->has_help_point[k] && s->fn[FN_DIMENSION_POINT_UPDATE] != NULL)
-                CALL(s, FN_DIMENSION_POINT_UPDATE, fn_help_point_update)(e->help_point[k], ad, ag);
-            if (s->fn[FN_DIMENSION_PARAMETER] != NULL && s->fn[FN_DIMENSION_PARAMETER_UPDATE] != NULL)
-                CALL(s, FN_DIMENSION_PARAMETER_UPDATE, fn_help_parameter_update)(e->help_parameter[k], ad, ag);
-            if (s->fn[FN_DIMENSION_PARAMETERS] != NULL && s->fn[FN_DIMENSION_PARAMETERS_UPDATE] != NULL)
-                CALL(s, FN_DIMENSION_PARAMETERS_UPDATE, fn_help_parameters_update)(e->help_u[k], e->help_v[k], ad, ag);
-        }
+    default:
+        if (n->kind != KIND_E)
+            hand_back_help(s, n);
         satisfied = judge(n, s->res_linear);
         report_status(s, n->kind == KIND_E ? FN_E_STATUS : FN_D_STATUS, n, &e->status,
                       satisfied == SAT_SATISFIED ? D_SOLVED : D_NOT_SOLVED);
-        if (e->satisfied != satisfied) {
-            int slot = n->kind == KIND_D ? FN_D_SATISFIED_STATUS : n->kind == KIND_R ? FN_R_SATISFIED_STATUS
-                                                                                     : FN_E_SATISFIED_STATUS;
-            if (s->fn[slot] != NULL)
-                CALL(s, slot, fn_satisfied)(satisfied, n->app);
-            e->satisfied = satisfied;
-        }
+        slot = n->kind == KIND_D ? FN_D_SATISFIED_STATUS : n->kind == KIND_R ? FN_R_SATISFIED_STATUS
+                                                                           : FN_E_SATISFIED_STATUS;
+        if (e->satisfied != satisfied && s->fn[slot] != NULL)
+            CALL(s, slot, fn_satisfied)(satisfied, n->app);
+        e->satisfied = satisfied;
         break;
     }
 }
@@ -1011,11 +972,11 @@ EXPORT int DCM3_run_single_task(dcm_system *s, void *task_manager, int n)
 /* ---------------------------------------------------------------- enquiries */
 
 /* Before an evaluation each status is Unknown, which is 0 in GNodeStatus and DNodeStatus alike. */
-#define STATUS(name, kind)                                                       \
-    EXPORT int name(dcm_system *s, void *node)                                   \
-    {                                                                            \
-        ENTER(s);                                                                \
-        dcm_node *n = stub_find(s, node, kind);                                  \
+#define STATUS(name, kind)                                                           \
+    EXPORT int name(dcm_system *s, void *node)                                       \
+    {                                                                                \
+        ENTER(s);                                                                    \
+        dcm_node *n = stub_find(s, node, kind);                                      \
         return n == NULL || n->ev == NULL ? G_UNKNOWN : ((ev_node *)n->ev)->status; \
     }
 STATUS(DCM3_status_g, KIND_G)
@@ -1054,7 +1015,8 @@ EXPORT int DCM3_model_satisfied(dcm_system *s, int check_between_rigid, double r
     if (res_linear <= 0.0 || size <= 0.0)
         return SAT_INVALID_RESOLUTION;
     for (dcm_node *n = s->first; n != NULL; n = n->next)
-        if ((n->kind == KIND_D || n->kind == KIND_R || n->kind == KIND_E) && judge(n, res_linear) == SAT_NOT_SATISFIED)
+        if ((n->kind == KIND_D || n->kind == KIND_R || n->kind == KIND_E) &&
+            judge(n, res_linear) == SAT_NOT_SATISFIED)
             return SAT_NOT_SATISFIED;
     return SAT_SATISFIED;
 }
@@ -1076,7 +1038,8 @@ EXPORT int DCM3_constraint_balance(dcm_system *s, int *d_of_f, int *constraints,
         ev_node *e = node_ev(n);
         if (n->kind == KIND_D || n->kind == KIND_R) {
             (*constraints)++;
-        } else if (n->kind == KIND_G && !n->fixed && n->set == NULL && e->type >= 0 && e->type < G_TYPES) {
+        } else if (n->kind == KIND_G && !n->fixed && n->set == NULL && e->read && e->type >= 0 &&
+                   e->type < G_TYPES) {
             *d_of_f += e->type == G_SET ? e->dof : type_dof[e->type];
             *rigid_body += e->type == G_SET;
         }
@@ -1417,8 +1380,8 @@ EXPORT int DCM3_check(dcm_system *s, void *ad, void *gn1, void *gn2)
 /* ---------------------------------------------------------------- moving */
 
 /* Hands a new value to the application through slot, keeping its change from old as an offset. */
-static int new_value(dcm_system *s, dcm_node *g, int slot, const char *name, double value, double *old, int offset,
-                     int offset_status)
+static int new_value(dcm_system *s, dcm_node *g, int slot, const char *name, double value, double *old,
+                     int offset, int offset_status)
 {
     ev_node *e = node_ev(g);
     if (!need(s, slot, name))
@@ -1457,7 +1420,8 @@ static int apply(dcm_system *s, dcm_node *g, int change, const double *mat, doub
     case CH_MINOR_RADIUS:
         return new_value(s, g, FN_SET_MINOR_RADIUS, "set_minor_radius", value, &e->minor_radius, 1, 0);
     case CH_HALF_ANGLE:
-        return new_value(s, g, FN_SET_HALF_ANGLE, "set_half_angle", value, &e->half_angle, 0, NON_ZERO_HALF_ANGLE_OFFSET);
+        return new_value(s, g, FN_SET_HALF_ANGLE, "set_half_angle", value, &e->half_angle, 0,
+                         NON_ZERO_HALF_ANGLE_OFFSET);
     case CH_PATTERN_VALUE:
         return new_value(s, g, FN_PATTERN_NEW_VALUE, "pattern_new_value", value, &e->pattern_value, 0,
                          NON_ZERO_PATTERN_VALUE_OFFSET);
@@ -1470,7 +1434,8 @@ static int apply(dcm_system *s, dcm_node *g, int change, const double *mat, doub
     return 0;
 }
 
-/* DragTransformation: Translation, AxialRotation, General, Radius, MinorRadius, HalfAngle, AlongCurve, DoNotMove */
+/* DragTransformation: Translation, AxialRotation, General, Radius, MinorRadius, HalfAngle, AlongCurve,
+ * DoNotMove */
 static int drag_change(int dt)
 {
     static const int changes[] = { CH_TRANSFORM, CH_TRANSFORM, CH_TRANSFORM, CH_RADIUS, CH_MINOR_RADIUS,
@@ -1481,7 +1446,8 @@ static int drag_change(int dt)
 /* MoveEvalChange: Transform, Radius, MajorRadius, MinorRadius, HalfAngle, PatternValue */
 static int move_change(int target)
 {
-    static const int changes[] = { CH_TRANSFORM, CH_RADIUS, CH_RADIUS, CH_MINOR_RADIUS, CH_HALF_ANGLE, CH_PATTERN_VALUE };
+    static const int changes[] = { CH_TRANSFORM, CH_RADIUS, CH_RADIUS, CH_MINOR_RADIUS, CH_HALF_ANGLE,
+                                   CH_PATTERN_VALUE };
     return target >= 0 && target < 6 ? changes[target] : -1;
 }
 
@@ -1494,7 +1460,8 @@ static dcm_node *mirror_of(dcm_system *s, dcm_node *g)
     if (g == NULL || g->fixed || node_ev(g)->type != G_POINT || !node_ev(g)->complete)
         return NULL;
     for (dcm_node *d = s->first; d != NULL; d = d->next) {
-        if (d->kind != KIND_D || d->dim_kind == DIM_D3 || d->dim_kind == DIM_DP || node_ev(d)->dtype != D_DISTANCE)
+        if (d->kind != KIND_D || d->dim_kind == DIM_D3 || d->dim_kind == DIM_DP ||
+            node_ev(d)->dtype != D_DISTANCE)
             continue;
         dcm_node *other = d->g[0] == g ? d->g[1] : d->g[1] == g ? d->g[0] : NULL;
         if (other != NULL && node_ev(other)->type == G_PLANE && node_ev(other)->complete)
@@ -1549,6 +1516,13 @@ EXPORT int DCM3_change_chirality(dcm_system *s, void *gn, int *n_roots, int *cur
  * solve type, Full when the model changed since the last evaluation, and fails when the
  * application stops it or a change could not be applied. Modes and options change nothing here.
  */
+static int drag_begin(dcm_system *s, int *type, int *res)
+{
+    *res = DRAG_FAILED;
+    *type = solve_type(s);
+    return s != NULL && begin(s);
+}
+
 static int drag_end(dcm_system *s, int type, int applied, int *res)
 {
     finish(s);
@@ -1562,15 +1536,13 @@ EXPORT int DCM3_dynamic_evaluate(dcm_system *s, int n_geom, void **gn, double *m
 {
     (void)mode;
     (void)opt;
-    *res = DRAG_FAILED;
-    if (s == NULL)
-        return SOLVE_FULL;
     ENTER(s);
-    int type = solve_type(s), applied = 1;
-    if (!begin(s))
+    int type, applied = 1;
+    if (!drag_begin(s, &type, res))
         return type;
     for (int i = 0; i < n_geom; i++)
-        applied &= apply(s, stub_find(s, gn[i], KIND_G), dt == DRAG_DO_NOT_MOVE ? CH_NONE : CH_TRANSFORM, mat, 0.0, NULL);
+        applied &= apply(s, stub_find(s, gn[i], KIND_G), dt == DRAG_DO_NOT_MOVE ? CH_NONE : CH_TRANSFORM, mat,
+                         0.0, NULL);
     return drag_end(s, type, applied, res);
 }
 
@@ -1582,12 +1554,9 @@ EXPORT int DCM3_dynamic_evaluate2(dcm_system *s, int n_geom, void **gn, int n_ax
     (void)gn_axes;
     (void)mode;
     (void)opt;
-    *res = DRAG_FAILED;
-    if (s == NULL)
-        return SOLVE_FULL;
     ENTER(s);
-    int type = solve_type(s), applied = 1;
-    if (!begin(s))
+    int type, applied = 1;
+    if (!drag_begin(s, &type, res))
         return type;
     for (int i = 0; i < n_geom; i++)
         applied &= apply(s, stub_find(s, gn[i], KIND_G), dt == DRAG_DO_NOT_MOVE ? CH_NONE : CH_TRANSFORM,
@@ -1603,12 +1572,9 @@ EXPORT int DCM3_dynamic_evaluate3(dcm_system *s, int n_geom, void **gn, int n_ax
     (void)gn_axes;
     (void)mode;
     (void)opt;
-    *res = DRAG_FAILED;
-    if (s == NULL)
-        return SOLVE_FULL;
     ENTER(s);
-    int type = solve_type(s), applied = 1;
-    if (!begin(s))
+    int type, applied = 1;
+    if (!drag_begin(s, &type, res))
         return type;
     for (int i = 0; i < n_geom; i++)
         applied &= apply(s, stub_find(s, gn[i], KIND_G), drag_change(dt[i]), mat != NULL ? mat[i] : NULL,
@@ -1656,12 +1622,9 @@ EXPORT int DCM3_dynamic_evaluate4(dcm_system *s, int n_geom, void **gnset, void 
 {
     (void)opt_array;
     (void)mode;
-    *res = DRAG_FAILED;
-    if (s == NULL)
-        return SOLVE_FULL;
     ENTER(s);
-    int type = solve_type(s), applied = 1;
-    if (!begin(s))
+    int type, applied = 1;
+    if (!drag_begin(s, &type, res))
         return type;
     for (int i = 0; i < n_geom; i++)
         applied &= drag_by(s, stub_find(s, gnset[i], KIND_G), stub_find(s, gn_dir[i], KIND_G), dt_array[i],
@@ -1675,12 +1638,9 @@ EXPORT int DCM3_dynamic_evaluate5(dcm_system *s, int n_geom, void **gnset, void 
 {
     (void)opt_array;
     (void)mode;
-    *res = DRAG_FAILED;
-    if (s == NULL)
-        return SOLVE_FULL;
     ENTER(s);
-    int type = solve_type(s), applied = 1;
-    if (!begin(s))
+    int type, applied = 1;
+    if (!drag_begin(s, &type, res))
         return type;
     for (int i = 0; i < n_geom; i++)
         applied &= drag_by(s, stub_find(s, gnset[i], KIND_G), stub_find(s, gn_ref[i], KIND_G), dt_array[i],
@@ -1708,31 +1668,26 @@ static int drag_onto_ray(dcm_system *s, dcm_node *g, const double *pt, const dou
     return apply(s, g, CH_TRANSFORM, m, 0.0, NULL);
 }
 
-EXPORT int DCM3_dynamic_evaluate_ray(dcm_system *s, void *gn, double *pt, double *dir, int *res, int mode, int opt)
+EXPORT int DCM3_dynamic_evaluate_ray(dcm_system *s, void *gn, double *pt, double *dir, int *res, int mode,
+                                     int opt)
 {
     (void)mode;
     (void)opt;
-    *res = DRAG_FAILED;
-    if (s == NULL)
-        return SOLVE_FULL;
     ENTER(s);
-    int type = solve_type(s);
-    if (!begin(s))
+    int type;
+    if (!drag_begin(s, &type, res))
         return type;
     return drag_end(s, type, drag_onto_ray(s, stub_find(s, gn, KIND_G), pt, dir), res);
 }
 
-EXPORT int DCM3_dynamic_evaluate_ray2(dcm_system *s, int ng, void **gn, double *pt, double *dir, int *res, int mode,
-                                      int opt)
+EXPORT int DCM3_dynamic_evaluate_ray2(dcm_system *s, int ng, void **gn, double *pt, double *dir, int *res,
+                                      int mode, int opt)
 {
     (void)mode;
     (void)opt;
-    *res = DRAG_FAILED;
-    if (s == NULL)
-        return SOLVE_FULL;
     ENTER(s);
-    int type = solve_type(s), applied = 1;
-    if (!begin(s))
+    int type, applied = 1;
+    if (!drag_begin(s, &type, res))
         return type;
     for (int i = 0; i < ng; i++)
         applied &= drag_onto_ray(s, stub_find(s, gn[i], KIND_G), pt, dir);
@@ -1748,10 +1703,9 @@ static int move_and_evaluate(dcm_system *s, int n_geom, void **gn, double **mat,
 {
     int rv = SOLVED_EXACTLY, go = begin(s);
     for (int i = 0; i < n_geom; i++) {
-        int applied = go && apply(s, stub_find(s, gn[i], KIND_G),
-                                  move_and_eval_target != NULL ? move_change(move_and_eval_target[i]) : CH_TRANSFORM,
-                                  mat != NULL ? mat[i] : NULL, internal_freedom != NULL ? internal_freedom[i] : 0.0,
-                                  NULL);
+        int change = move_and_eval_target != NULL ? move_change(move_and_eval_target[i]) : CH_TRANSFORM;
+        int applied = go && apply(s, stub_find(s, gn[i], KIND_G), change, mat != NULL ? mat[i] : NULL,
+                                  internal_freedom != NULL ? internal_freedom[i] : 0.0, NULL);
         if (outcome_array != NULL)
             outcome_array[i] = applied ? SOLVED_EXACTLY : MOVE_FAILED;
         if (!applied)
