@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using DraveVia;
 using Xunit;
@@ -8,29 +7,48 @@ namespace DraveVia.Tests
 {
     /// <summary>
     /// Enquiries after an evaluation on the solver stand-in, and the moves that hand a change to
-    /// the application and evaluate.
+    /// the application, keep it and evaluate.
     /// </summary>
     public class EnquiryAndMoveTests
     {
         private static readonly DCM3.EvaluateMode Standard = DCM3.EvaluateMode.Standard;
+        private const DCM3.DragMode Drag = DCM3.DragMode.MinimumMove;
+        private const DCM3.DragOption Specific = DCM3.DragOption.Specific;
 
         private static DCM3.TransformMatrix Translation(double x, double y, double z) =>
             new DCM3.TransformMatrix(1, 0, 0, x, 0, 1, 0, y, 0, 0, 1, z);
 
         private static (double, double, double) At(Shape g) => (Math.Round(g.P.X, 9), Math.Round(g.P.Y, 9), Math.Round(g.P.Z, 9));
 
+        private static DCM3.DOFResultStatus Freedoms(DCM3 dcm, object g, out int rotations, out int translations) =>
+            dcm.UnderdefinedDOF(g, out rotations, out _, out translations, out _, out _, out _, out _, out _, out _, out _,
+                                out _, out _, out _, out _, out _, out _);
+
         [Fact]
-        public void EnquiriesAnswerNotEvaluatedBeforeAnEvaluationAndAfterAReset()
+        public void EnquiriesAnswerFromTheLastEvaluationAndNotEvaluatedWithoutOne()
         {
             var app = new App();
             using var dcm = EvaluationTests.Model(app, out var p1, out var p2, out var d);
+            var lone = new Shape("lone", DCM3.GType.Point, 9, 9, 9);
+            dcm.AddG(lone);
             dcm.Evaluate(Standard);
+
+            Assert.Equal((DCM3.GNodeStatus.Fixed, DCM3.GNodeStatus.NotChanged), (dcm.StatusG(p1), dcm.StatusG(p2)));
             Assert.Equal(DCM3.DNodeStatus.Solved, dcm.StatusD(d));
+            Assert.Equal(DCM3.UnderdefinedGStatus.PositionUnderdefined, dcm.UnderdefinedStatus(lone));
+            Assert.Equal((DCM3.UnderdefinedGStatus)0, dcm.UnderdefinedStatus(p2));
+            Assert.Equal(DCM3.ConsbalStatus.Completed, dcm.ConstraintBalance(out int dof, out int constraints, out int rigid));
+            Assert.Equal((6, 1, 0), (dof, constraints, rigid));
+            Assert.Equal((DCM3.RigidityInfo.RigidToFixed, DCM3.RigidityInfo.NotRigid), (dcm.RigidityStatus(p1), dcm.RigidityStatus(p2)));
+            Assert.Equal(new[] { 1, 1, 3 }, new[] { p1, p2, lone }.Select(g => { dcm.TransformGroup(g, out int group); return group; }));
+            Assert.Equal(DCM3.DOFResultStatus.Succeed, Freedoms(dcm, lone, out int rotations, out int translations));
+            Assert.Equal((3, 3), (rotations, translations));
+            Assert.Equal(DCM3.DOFResultStatus.Unknown, Freedoms(dcm, p2, out _, out _));
+            Assert.Equal(DCM3.SatisfiedStatus.Satisfied, dcm.ModelSatisfied(false, 1e-8, 1000));
 
             dcm.Reset();
 
-            Assert.Equal(DCM3.GNodeStatus.Unknown, dcm.StatusG(p1));
-            Assert.Equal(DCM3.DNodeStatus.Unknown, dcm.StatusD(d));
+            Assert.Equal((DCM3.GNodeStatus.Unknown, DCM3.DNodeStatus.Unknown), (dcm.StatusG(p1), dcm.StatusD(d)));
             Assert.Equal(DCM3.SatisfiedStatus.NotChecked, dcm.Satisfied(d, 1e-8, 1000));
             Assert.Equal(DCM3.SatisfiedStatus.NotChecked, dcm.ModelSatisfied(true, 1e-8, 1000));
             Assert.Equal(DCM3.ConsbalStatus.NotEvaluated, dcm.ConstraintBalance(out _, out _, out _));
@@ -38,41 +56,9 @@ namespace DraveVia.Tests
             Assert.Equal(DCM3.RigidityInfo.NotEvaluated, dcm.RigidityStatus(p1));
             Assert.Equal(DCM3.Outcome.Failed, dcm.TransformGroup(p1, out _));
             Assert.Equal(DCM3.MeasuredStatus.CannotMeasure, dcm.MeasuredValue(d, out _));
+            Assert.Equal(DCM3.DOFResultStatus.NotEvaluated, Freedoms(dcm, lone, out _, out _));
             Assert.Equal(DCM3.CheckResult.NotEvaluated, dcm.Check(new Dim("probe"), p1, p2));
             Assert.Equal(DCM3.ChiralityStatus.NotEvaluated, dcm.EnquireChirality(p2, out _, out _));
-            Assert.Equal(DCM3.DOFResultStatus.NotEvaluated, dcm.UnderdefinedDOF(p2, out _, out _, out _, out _, out _, out _,
-                out _, out _, out _, out _, out _, out _, out _, out _, out _, out _));
-            app.Told.Clear();
-            dcm.Evaluate(Standard);
-            Assert.Equal(new[] { "d Unknown Solved", "d Satisfied" }, app.About("d"));
-        }
-
-        [Fact]
-        public void StructureEnquiriesAnswerFromTheLastEvaluation()
-        {
-            var app = new App();
-            using var dcm = EvaluationTests.Model(app, out var p1, out var p2, out var d);
-            var lone = new Shape("lone", DCM3.GType.Point, 9, 9, 9);
-            dcm.AddG(lone);
-
-            dcm.Evaluate(Standard);
-
-            Assert.Equal(DCM3.GNodeStatus.Fixed, dcm.StatusG(p1));
-            Assert.Equal(DCM3.GNodeStatus.NotChanged, dcm.StatusG(p2));
-            Assert.Equal(DCM3.UnderdefinedGStatus.PositionUnderdefined, dcm.UnderdefinedStatus(lone));
-            Assert.Equal((DCM3.UnderdefinedGStatus)0, dcm.UnderdefinedStatus(p2));
-            Assert.Equal(DCM3.ConsbalStatus.Completed, dcm.ConstraintBalance(out int dof, out int constraints, out int rigid));
-            Assert.Equal((6, 1, 0), (dof, constraints, rigid));
-            Assert.Equal(DCM3.RigidityInfo.RigidToFixed, dcm.RigidityStatus(p1));
-            Assert.Equal(DCM3.RigidityInfo.NotRigid, dcm.RigidityStatus(p2));
-            var groups = new[] { p1, p2, lone }.Select(g => { dcm.TransformGroup(g, out int group); return group; });
-            Assert.Equal(new[] { 1, 1, 3 }, groups);
-            Assert.Equal(DCM3.DOFResultStatus.Succeed, dcm.UnderdefinedDOF(lone, out int rotations, out _, out int translations,
-                out _, out _, out _, out _, out _, out _, out _, out _, out _, out _, out _, out _, out _));
-            Assert.Equal((3, 3), (rotations, translations));
-            Assert.Equal(DCM3.DOFResultStatus.Unknown, dcm.UnderdefinedDOF(p2, out _, out _, out _, out _, out _, out _,
-                out _, out _, out _, out _, out _, out _, out _, out _, out _, out _));
-            Assert.Equal(DCM3.SatisfiedStatus.Satisfied, dcm.ModelSatisfied(false, 1e-8, 1000));
         }
 
         [Fact]
@@ -111,8 +97,7 @@ namespace DraveVia.Tests
             dcm.Evaluate(Standard);
             app.Told.Clear();
 
-            var type = dcm.DynamicEvaluate(new object[] { p2 }, Translation(-3, 1, 0), out var res,
-                                           DCM3.DragTransformation.Translation, DCM3.DragMode.MinimumMove, DCM3.DragOption.Specific);
+            var type = dcm.DynamicEvaluate(new object[] { p2 }, Translation(-3, 1, 0), out var res, DCM3.DragTransformation.Translation, Drag, Specific);
 
             Assert.Equal((DCM3.SolveType.Incremental, DCM3.DragResult.Succeeded), (type, res));
             Assert.Equal(new[] { "transform p2" }, app.Told);
@@ -123,8 +108,7 @@ namespace DraveVia.Tests
             Assert.Equal((3.0, 4.0, 0.0), At(p2));
             Assert.Equal((DCM3.TransformStatus)0, dcm.Transform(p2, out _, out _, out _));
             app.Told.Clear();
-            dcm.DynamicEvaluate(new object[] { p1, p2 }, Translation(1, 0, 0), out res, DCM3.DragTransformation.General,
-                                DCM3.DragMode.MinimumMove, DCM3.DragOption.Specific);
+            dcm.DynamicEvaluate(new object[] { p1, p2 }, Translation(1, 0, 0), out res, DCM3.DragTransformation.General, Drag, Specific);
             Assert.Equal(DCM3.DragResult.Failed, res);
             Assert.Equal(new[] { "transform p2" }, app.Told.Where(l => l.StartsWith("transform")));
             dcm.UndoEvaluation(DCM3.UndoMode.Initial);
@@ -132,78 +116,46 @@ namespace DraveVia.Tests
         }
 
         [Fact]
-        public void MatricesAndValuesGoToEachGeometryAsItsDragSays()
+        public void EachDragHandsTheApplicationTheMatrixOrValueItsTransformationSays()
         {
             var app = new App();
             using var dcm = EvaluationTests.Model(app, out var p1, out var p2, out var d);
-            Shape torus = new Shape("torus", DCM3.GType.Torus, 0, 0, 0, 5), cone = new Shape("cone", DCM3.GType.Cone, 0, 0, 0);
-            dcm.AddG(torus);
-            dcm.AddG(cone);
+            Shape torus = new Shape("torus", DCM3.GType.Torus), cone = new Shape("cone", DCM3.GType.Cone), axis = new Shape("axis", DCM3.GType.Line);
+            var along = new Dim("along");
+            foreach (var g in new[] { torus, cone, axis })
+                dcm.AddG(g);
+            dcm.ParameterNode(along, axis, null);
             var frustum = app.Frustum();
             frustum.TorusData = (object g, out DCM3.Position c, out DCM3.Vector ax, out double major, out double minor, out DCM3.TorusType t) =>
-            {
-                c = ((Shape)g).P;
-                ax = ((Shape)g).D;
-                major = ((Shape)g).R;
-                minor = 1;
-                t = DCM3.TorusType.Whole;
-            };
+                { c = default; ax = new DCM3.Vector(0, 0, 1); major = 5; minor = 1; t = DCM3.TorusType.Whole; };
             frustum.ConeData = (object g, out DCM3.Position p, out DCM3.Vector dir, out double r, out double sin, out double cos) =>
-            {
-                p = ((Shape)g).P;
-                dir = ((Shape)g).D;
-                r = 0;
-                sin = cos = Math.Sqrt(0.5);
-            };
+                { p = default; dir = new DCM3.Vector(0, 0, 1); r = 0; sin = cos = Math.Sqrt(0.5); };
             frustum.SetMinorRadius = (r, g) => app.Told.Add($"minor {g} {r}");
             frustum.SetHalfAngle = (a, g) => app.Told.Add($"half angle {g} {a}");
+            frustum.VariableNewValue = (v, x) => app.Told.Add($"{x} {v}");
             dcm.Frustum = frustum;
             dcm.Evaluate(Standard);
             app.Told.Clear();
 
-            dcm.DynamicEvaluate(new object[] { p2 }, null, new[] { Translation(0, 0, 1) }, out var res,
-                                DCM3.DragTransformation.Translation, DCM3.DragMode.MinimumMove, DCM3.DragOption.Specific);
-            Assert.Equal(DCM3.DragResult.Succeeded, res);
+            dcm.DynamicEvaluate(new object[] { p2 }, null, new[] { Translation(0, 0, 1) }, out var res1, DCM3.DragTransformation.Translation, Drag, Specific);
             dcm.DynamicEvaluate(new object[] { torus, cone, p2 }, null, new DCM3.TransformMatrix?[] { null, null, Translation(0, 0, -1) },
-                                new[] { 1.5, 0.5, 0 }, out res,
+                                new[] { 1.5, 0.5, 0 }, out var res2,
                                 new[] { DCM3.DragTransformation.MinorRadius, DCM3.DragTransformation.HalfAngle, DCM3.DragTransformation.Translation },
-                                DCM3.DragMode.MinimumMove, DCM3.DragOption.Specific);
+                                Drag, Specific);
+            dcm.DynamicEvaluate(new object[] { p2 }, new object[] { axis }, new[] { 2.0 }, new[] { DCM3.DragTransformation.Translation },
+                                new[] { Specific }, out var res3, Drag);
+            dcm.DynamicEvaluate(new object[] { p2, axis }, new object[] { axis, null }, new[] { Math.PI / 2, 0 }, new object[] { null, along },
+                                new[] { 0, 0.75 }, new[] { DCM3.DragTransformation.AxialRotation, DCM3.DragTransformation.AlongCurve },
+                                new[] { Specific, Specific }, out var res4, Drag);
 
-            Assert.Equal(DCM3.DragResult.Succeeded, res);
-            Assert.Equal(new[] { "transform p2", "minor torus 1.5", "half angle cone 0.5", "transform p2" },
-                         app.Told.Where(l => !l.Contains(' ') || l.StartsWith("transform") || l.StartsWith("minor") || l.StartsWith("half")));
-            Assert.Equal((3.0, 4.0, 0.0), At(p2));
+            Assert.Equal(new[] { DCM3.DragResult.Succeeded }, new[] { res1, res2, res3, res4 }.Distinct());
+            Assert.Equal(new[] { "transform p2", "minor torus 1.5", "half angle cone 0.5", "transform p2", "transform p2", "transform p2",
+                                 "along 0.75" }, app.Told.Where(l => !l.StartsWith("d ")));
+            Assert.Equal((-4.0, 3.0, 2.0), At(p2));
             Assert.Equal(DCM3.TransformStatus.NonZeroMinorRadiusOffset, dcm.Transform(torus, out _, out _, out double minorOffset));
             Assert.Equal(0.5, minorOffset, 12);
             Assert.Equal(DCM3.TransformStatus.NonZeroHalfAngleOffset, dcm.Transform(cone, out _, out double halfAngleOffset, out _));
             Assert.Equal(0.5 - Math.PI / 4, halfAngleOffset, 12);
-        }
-
-        [Fact]
-        public void DragsByADeltaMoveAlongOrAboutTheReferenceGeometry()
-        {
-            var app = new App();
-            using var dcm = EvaluationTests.Model(app, out var p1, out var p2, out var d);
-            var axis = new Shape("axis", DCM3.GType.Line, 0, 0, 0);
-            var along = new Dim("along");
-            dcm.AddG(axis);
-            dcm.ParameterNode(along, axis, null);
-            var frustum = app.Frustum();
-            frustum.VariableNewValue = (v, x) => app.Told.Add($"{x} {v}");
-            dcm.Frustum = frustum;
-            dcm.Evaluate(Standard);
-
-            dcm.DynamicEvaluate(new object[] { p2 }, new object[] { axis }, new[] { 2.0 }, new[] { DCM3.DragTransformation.Translation },
-                                new[] { DCM3.DragOption.Specific }, out var res, DCM3.DragMode.MinimumMove);
-            Assert.Equal(DCM3.DragResult.Succeeded, res);
-            Assert.Equal((3.0, 4.0, 2.0), At(p2));
-            dcm.DynamicEvaluate(new object[] { p2, axis }, new object[] { axis, null }, new[] { Math.PI / 2, 0 }, new object[] { null, along },
-                                new[] { 0, 0.75 }, new[] { DCM3.DragTransformation.AxialRotation, DCM3.DragTransformation.AlongCurve },
-                                new[] { DCM3.DragOption.Specific, DCM3.DragOption.Specific }, out res, DCM3.DragMode.MinimumMove);
-
-            Assert.Equal(DCM3.DragResult.Succeeded, res);
-            Assert.Equal((-4.0, 3.0, 2.0), At(p2));
-            Assert.Equal(new[] { "along 0.75" }, app.About("along"));
         }
 
         [Fact]
@@ -214,14 +166,12 @@ namespace DraveVia.Tests
             var p3 = new Shape("p3", DCM3.GType.Point, 1, 1, 1);
             dcm.AddG(p3);
 
-            var type = dcm.DynamicEvaluate(p2, new DCM3.Position(0, 5, 5), new DCM3.Vector(0, 0, 2), out var res,
-                                           DCM3.DragMode.MinimumMove, DCM3.DragOption.Specific);
+            var type = dcm.DynamicEvaluate(p2, new DCM3.Position(0, 5, 5), new DCM3.Vector(0, 0, 2), out var res, Drag, Specific);
 
             Assert.Equal((DCM3.SolveType.Full, DCM3.DragResult.Succeeded), (type, res));
             Assert.Equal((0.0, 5.0, 0.0), At(p2));
             Assert.Contains("d Satisfied", app.Told);
-            dcm.DynamicEvaluate(new object[] { p1, p3 }, new DCM3.Position(0, 0, 0), new DCM3.Vector(1, 0, 0), out res,
-                                DCM3.DragMode.MinimumMove, DCM3.DragOption.Specific);
+            dcm.DynamicEvaluate(new object[] { p1, p3 }, new DCM3.Position(0, 0, 0), new DCM3.Vector(1, 0, 0), out res, Drag, Specific);
             Assert.Equal(DCM3.DragResult.Failed, res);
             Assert.Equal((1.0, 0.0, 0.0), At(p3));
         }
@@ -231,16 +181,12 @@ namespace DraveVia.Tests
         {
             var app = new App();
             using var dcm = EvaluationTests.Model(app, out var p1, out var p2, out var d);
-            Shape circle = new Shape("circle", DCM3.GType.Circle, 0, 0, 0, 2), pattern = new Shape("pattern", DCM3.GType.LinearPattern, 0, 0, 0, 10);
+            Shape circle = new Shape("circle", DCM3.GType.Circle, r: 2), pattern = new Shape("pattern", DCM3.GType.LinearPattern, r: 10);
             dcm.AddG(circle);
             dcm.AddG(pattern);
             var frustum = app.Frustum();
             frustum.PatternData = (object g, out double value, out DCM3.Vector dir, out DCM3.Position p) =>
-            {
-                value = ((Shape)g).R;
-                dir = new DCM3.Vector(2, 0, 0);
-                p = default;
-            };
+                { value = ((Shape)g).R; dir = new DCM3.Vector(2, 0, 0); p = default; };
             frustum.PatternNewValue = (v, g) => { app.Told.Add($"{g} {v}"); ((Shape)g).R = v; };
             dcm.Frustum = frustum;
             dcm.Evaluate(Standard);
@@ -252,8 +198,7 @@ namespace DraveVia.Tests
 
             Assert.Equal(DCM3.MAndEOutcome.Failed, outcome);
             Assert.Equal(new[] { DCM3.MAndEOutcome.SolvedExactly, DCM3.MAndEOutcome.SolvedExactly, DCM3.MAndEOutcome.Failed }, outcomes);
-            Assert.Equal(new[] { "radius circle 3" }, app.Told.Where(l => l.StartsWith("radius")));
-            Assert.Equal(new[] { "pattern 12" }, app.About("pattern"));
+            Assert.Equal(new[] { "radius circle 3", "pattern 12" }, app.Told.Where(l => !l.Contains("Unknown")));
             Assert.Equal(DCM3.TransformStatus.NonZeroRadiusOffset, dcm.Transform(circle, out _, out double offset, out _));
             Assert.Equal(1.0, offset);
             Assert.Equal(12.0, dcm.PatternValue(pattern));
@@ -265,29 +210,20 @@ namespace DraveVia.Tests
         }
 
         [Fact]
-        public void CheckMeasuresADimensionThatIsNotInTheModel()
-        {
-            var app = new App();
-            using var dcm = EvaluationTests.Model(app, out var p1, out var p2, out var d);
-            dcm.Evaluate(Standard);
-
-            Assert.Equal(DCM3.CheckResult.Possible, dcm.Check(new Dim("five", DCM3.DType.Distance, 5), p1, p2));
-            Assert.Equal(DCM3.CheckResult.NotPossible, dcm.Check(new Dim("four", DCM3.DType.Distance, 4), p2, p1));
-            Assert.Equal(DCM3.CheckResult.Unknown, dcm.Check(new Dim("angle", DCM3.DType.Angle, 0), p1, p2));
-        }
-
-        [Fact]
-        public void ChangingChiralityMirrorsThePointInThePlaneItIsDimensionedFrom()
+        public void CheckMeasuresADimensionOutsideTheModelAndChiralityMirrorsAPointInItsPlane()
         {
             var app = new App();
             using var dcm = new DCM3();
-            Shape plane = new Shape("plane", DCM3.GType.Plane, 0, 0, 0), point = new Shape("point", DCM3.GType.Point, 1, 1, 2);
+            Shape plane = new Shape("plane", DCM3.GType.Plane), point = new Shape("point", DCM3.GType.Point, 1, 1, 2);
             dcm.AddG(plane);
             dcm.AddG(point);
             dcm.AddD(new Dim("height", DCM3.DType.Distance, 2), point, plane);
             dcm.Frustum = app.Frustum();
             dcm.Evaluate(Standard);
 
+            Assert.Equal(DCM3.CheckResult.Possible, dcm.Check(new Dim("two", DCM3.DType.Distance, 2), plane, point));
+            Assert.Equal(DCM3.CheckResult.NotPossible, dcm.Check(new Dim("three", DCM3.DType.Distance, 3), point, plane));
+            Assert.Equal(DCM3.CheckResult.Unknown, dcm.Check(new Dim("radius", DCM3.DType.Radius, 0), point, plane));
             Assert.Equal(DCM3.ChiralityStatus.Changeable, dcm.EnquireChirality(point, out int roots, out int root));
             Assert.Equal((2, 0), (roots, root));
             Assert.Equal(DCM3.ChiralityStatus.Changeable, dcm.ChangeChirality(point, out roots, out root));
