@@ -40,7 +40,7 @@ dcm_node *stub_find(dcm_system *s, void *p, int kind)
     return NULL;
 }
 
-static dcm_node *new_node(dcm_system *s, int kind, void *app)
+dcm_node *stub_new_node(dcm_system *s, int kind, void *app)
 {
     dcm_node *n = calloc(1, sizeof *n);
     n->kind = kind;
@@ -275,7 +275,7 @@ EXPORT dcm_node *DCM3_add_g(dcm_system *s, void *ag)
     if (s == NULL)
         return NULL;
     ENTER(s);
-    return new_node(s, KIND_G, ag);
+    return stub_new_node(s, KIND_G, ag);
 }
 
 EXPORT dcm_node *DCM3_add_pattern_array_g(dcm_system *s, void *ag, int n_pat, void **g_pat_array)
@@ -286,7 +286,7 @@ EXPORT dcm_node *DCM3_add_pattern_array_g(dcm_system *s, void *ag, int n_pat, vo
     for (int i = 0; i < n_pat; i++)
         if (g_pat_array[i] != NULL && stub_find(s, g_pat_array[i], KIND_G) == NULL)
             return NULL;
-    dcm_node *n = new_node(s, KIND_G, ag);
+    dcm_node *n = stub_new_node(s, KIND_G, ag);
     n->n_pattern = n_pat;
     n->pattern = calloc((size_t)n_pat + 1, sizeof *n->pattern);
     for (int i = 0; i < n_pat; i++)
@@ -307,7 +307,7 @@ static dcm_node *add_between(dcm_system *s, int kind, int dim_kind, int end_kind
             if (found[j] == found[i])
                 return NULL;
     }
-    dcm_node *n = new_node(s, kind, ad);
+    dcm_node *n = stub_new_node(s, kind, ad);
     n->dim_kind = dim_kind;
     for (int i = 0; i < n_ends; i++)
         n->g[i] = found[i];
@@ -366,7 +366,7 @@ EXPORT dcm_node *DCM3_parameter_node(dcm_system *s, void *ap, void *gn, void *dn
     dcm_node *g = stub_find(s, gn, KIND_G), *d = stub_find(s, dn, KIND_D);
     if (g == NULL || (dn != NULL && d == NULL))
         return NULL;
-    dcm_node *p = new_node(s, KIND_P, ap);
+    dcm_node *p = stub_new_node(s, KIND_P, ap);
     p->g[0] = g;
     p->d = d;
     return p;
@@ -383,7 +383,7 @@ static dcm_node *add_variable(dcm_system *s, void *av, void *node, int kind)
             if (m->kind == KIND_V && m->d == bound)
                 return NULL;
     }
-    dcm_node *v = new_node(s, KIND_V, av);
+    dcm_node *v = stub_new_node(s, KIND_V, av);
     v->d = bound;
     return v;
 }
@@ -409,7 +409,7 @@ EXPORT dcm_node *DCM3_add_vr(dcm_system *s, void *av, void *rn)
 EXPORT dcm_node *DCM3_add_e(dcm_system *s, void *ae)
 {
     ENTER(s);
-    return s == NULL ? NULL : new_node(s, KIND_E, ae);
+    return s == NULL ? NULL : stub_new_node(s, KIND_E, ae);
 }
 
 EXPORT dcm_node *DCM3_add_e_const(dcm_system *s, void *ae, double c)
@@ -417,7 +417,7 @@ EXPORT dcm_node *DCM3_add_e_const(dcm_system *s, void *ae, double c)
     ENTER(s);
     if (s == NULL)
         return NULL;
-    dcm_node *e = new_node(s, KIND_E, ae);
+    dcm_node *e = stub_new_node(s, KIND_E, ae);
     e->constant = c;
     e->has_constant = 1;
     return e;

@@ -122,6 +122,9 @@ typedef struct {
 void stub_journal(dcm_system *s, const char *call);
 #define ENTER(s) stub_journal((s), __func__)
 
+/* A new node of the given kind for the application pointer app, at the end of the model. */
+dcm_node *stub_new_node(dcm_system *s, int kind, void *app);
+
 /* The node at p when s holds one (of the given kind, or any kind for -1), else NULL. */
 dcm_node *stub_find(dcm_system *s, void *p, int kind);
 

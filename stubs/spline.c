@@ -617,19 +617,11 @@ static bs_node *held(dcm_system *s, void *node, int kind)
     return b != NULL && b->kind == kind ? b : NULL;
 }
 
-/* A new geometry node for ag at the end of the model, as DCM3_add_g makes one, keeping b. */
+/* A new geometry node for ag, as DCM3_add_g makes one, keeping b. */
 static dcm_node *add_node(dcm_system *s, void *ag, bs_node *b)
 {
-    dcm_node *n = calloc(1, sizeof *n);
-    n->kind = KIND_G;
-    n->app = ag;
+    dcm_node *n = stub_new_node(s, KIND_G, ag);
     n->bs = b;
-    if (s->last != NULL)
-        s->last->next = n;
-    else
-        s->first = n;
-    s->last = n;
-    s->n_nodes++;
     return n;
 }
 
