@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Text;
 
@@ -19,6 +20,11 @@ namespace DraveVia
         private DiscontinuitiesArrayLengthStore DiscontinuityArrayLengths { get; } = new DiscontinuitiesArrayLengthStore();
 
         private bool disposed;
+
+        /// <summary>
+        /// The journal of this dimension system's calls, or null; disposing closes it.
+        /// </summary>
+        private readonly Journaler journaler;
 
         /// <summary>
         /// Creates a dimension system with the solver's default resolution and model size.
@@ -42,8 +48,13 @@ namespace DraveVia
         /// </summary>
         public DCM3(double res_linear, double size, Journaler journaler)
         {
+            MethodBase constructor = MethodBase.GetCurrentMethod();
+            this.journaler = journaler;
+            Logger.Attach(this, journaler);
+            Logger.FunctionEnter(this, constructor, res_linear, size, journaler);
             Nodes = NewNodesContainer();
             ds = DCM3_new_dimension_system2(IntPtr.Zero, res_linear, size);
+            Logger.FunctionLeave(this, constructor, this, res_linear, size, journaler);
         }
 
         private static NodesContainer NewNodesContainer()
@@ -69,6 +80,7 @@ namespace DraveVia
             DCM3_delete_dimension_system(ds);
             disposed = true;
             Logger.FunctionLeave(this, DisposeMethod, null);
+            journaler?.Dispose();
             GC.SuppressFinalize(this);
         }
 

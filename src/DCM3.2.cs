@@ -537,7 +537,7 @@ namespace DraveVia
             Logger.FrustumFunctionCall(this, LinePointMethod, ln);
             fFrustumDelegates.LinePoint(out position, ln);
             Array.Copy(position.ToArray(), (Array)pt, 3);
-            Logger.FunctionLeave(this, LinePointMethod, null, position, ln);
+            Logger.FrustumFunctionLeave(this, LinePointMethod, null, position, ln);
         }
         internal void line_direction_internal([Out, MarshalAs(UnmanagedType.LPArray, SizeConst = 3)] double[] dir, IntPtr uid)
         {
@@ -547,7 +547,7 @@ namespace DraveVia
             Logger.FrustumFunctionCall(this, LineDirectionMethod, ln);
             fFrustumDelegates.LineDirection(out vector, ln);
             Array.Copy(vector.ToArray(), (Array)dir, 3);
-            Logger.FunctionLeave(this, LineDirectionMethod, null, vector, ln);
+            Logger.FrustumFunctionLeave(this, LineDirectionMethod, null, vector, ln);
         }
         internal void circle_center_internal([Out, MarshalAs(UnmanagedType.LPArray, SizeConst = 3)] double[] pt, IntPtr uid)
         {
@@ -557,7 +557,7 @@ namespace DraveVia
             Logger.FrustumFunctionCall(this, CircleCenterMethod, cn);
             fFrustumDelegates.CircleCenter(out position, cn);
             Array.Copy(position.ToArray(), (Array)pt, 3);
-            Logger.FunctionLeave(this, CircleCenterMethod, null, position, cn);
+            Logger.FrustumFunctionLeave(this, CircleCenterMethod, null, position, cn);
         }
         internal void circle_axis_internal([Out, MarshalAs(UnmanagedType.LPArray, SizeConst = 3)] double[] ax, IntPtr uid)
         {
@@ -567,7 +567,7 @@ namespace DraveVia
             Logger.FrustumFunctionCall(this, CircleAxisMethod, cn);
             fFrustumDelegates.CircleAxis(out vector, cn);
             Array.Copy(vector.ToArray(), (Array)ax, 3);
-            Logger.FunctionLeave(this, CircleAxisMethod, null, vector, cn);
+            Logger.FrustumFunctionLeave(this, CircleAxisMethod, null, vector, cn);
         }
         /// <summary>
         /// Scalar callbacks return the value directly instead of filling a buffer.
@@ -589,7 +589,7 @@ namespace DraveVia
             Logger.FrustumFunctionCall(this, PlaneNormalMethod, pn);
             fFrustumDelegates.PlaneNormal(out normal, pn);
             Array.Copy(normal.ToArray(), (Array)dir, 3);
-            Logger.FunctionLeave(this, PlaneNormalMethod, null, normal, pn);
+            Logger.FrustumFunctionLeave(this, PlaneNormalMethod, null, normal, pn);
         }
         internal void plane_point_internal([Out, MarshalAs(UnmanagedType.LPArray, SizeConst = 3)] double[] pt, IntPtr uid)
         {
@@ -599,7 +599,7 @@ namespace DraveVia
             Logger.FrustumFunctionCall(this, PlanePointMethod, pn);
             fFrustumDelegates.PlanePoint(out position, pn);
             Array.Copy(position.ToArray(), (Array)pt, 3);
-            Logger.FunctionLeave(this, PlanePointMethod, null, position, pn);
+            Logger.FrustumFunctionLeave(this, PlanePointMethod, null, position, pn);
         }
         internal void cylinder_center_internal([Out, MarshalAs(UnmanagedType.LPArray, SizeConst = 3)] double[] pt, IntPtr uid)
         {
@@ -609,7 +609,7 @@ namespace DraveVia
             Logger.FrustumFunctionCall(this, CylinderCenterMethod, cn);
             fFrustumDelegates.CylinderCenter(out position, cn);
             Array.Copy(position.ToArray(), (Array)pt, 3);
-            Logger.FunctionLeave(this, CylinderCenterMethod, null, position, cn);
+            Logger.FrustumFunctionLeave(this, CylinderCenterMethod, null, position, cn);
         }
         internal void cylinder_axis_internal([Out, MarshalAs(UnmanagedType.LPArray, SizeConst = 3)] double[] ax, IntPtr uid)
         {
@@ -619,7 +619,7 @@ namespace DraveVia
             Logger.FrustumFunctionCall(this, CylinderAxisMethod, cn);
             fFrustumDelegates.CylinderAxis(out axis, cn);
             Array.Copy(axis.ToArray(), (Array)ax, 3);
-            Logger.FunctionLeave(this, CylinderAxisMethod, null, axis, cn);
+            Logger.FrustumFunctionLeave(this, CylinderAxisMethod, null, axis, cn);
         }
         internal double cylinder_radius_internal(IntPtr uid)
         {
@@ -638,7 +638,7 @@ namespace DraveVia
             Logger.FrustumFunctionCall(this, SphereCenterMethod, sn);
             fFrustumDelegates.SphereCenter(out position, sn);
             Array.Copy(position.ToArray(), (Array)pt, 3);
-            Logger.FunctionLeave(this, SphereCenterMethod, null, position, sn);
+            Logger.FrustumFunctionLeave(this, SphereCenterMethod, null, position, sn);
         }
         internal double sphere_radius_internal(IntPtr uid)
         {

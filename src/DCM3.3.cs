@@ -821,8 +821,7 @@ Logger.FrustumFunctionCall(this,SweepDirectionMethod,frustum_uid_object);
 fFrustumDelegates.SweepDirection(out frustum_dir,frustum_uid_object);
 System.Array.Copy(frustum_dir.ToArray(),dir,3);
 
-// This leave uses FunctionLeave, where the other methods here use FrustumFunctionLeave.
-Logger.FunctionLeave(this,SweepDirectionMethod,null,frustum_dir,frustum_uid_object);
+Logger.FrustumFunctionLeave(this,SweepDirectionMethod,null,frustum_dir,frustum_uid_object);
 //
 // Body of method
 //----------------------------------------------------------------------------

@@ -65,7 +65,7 @@ namespace DraveVia
       Array.Copy (vectorPt.ToArray (), vec, 3);
       Array.Copy (vectorDir.ToArray (), dir, 3);
 
-      Logger.FunctionLeave (this, SpinAxisMethod, null, vectorPt, vectorDir, obj);
+      Logger.FrustumFunctionLeave (this, SpinAxisMethod, null, vectorPt, vectorDir, obj);
       }
 
     /// <summary>

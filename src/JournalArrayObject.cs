@@ -15,8 +15,16 @@ namespace DraveVia
             this.array = array;
         }
 
+        /// <summary>
+        /// Each element becomes an Item element, written as the Logger writes an argument; a null
+        /// array writes nothing.
+        /// </summary>
         void IJournible.WriteXml(XmlWriter writer, Journaler journaler)
         {
+            if (array == null)
+                return;
+            foreach (object item in array)
+                Logger.WriteValue(writer, journaler, "Item", item, false);
         }
     }
 }

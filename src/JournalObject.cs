@@ -13,7 +13,7 @@ namespace DraveVia
 
         public JournalObject(Journaler journaler, XmlWriter writer, object obj, string label)
         {
-            id = journaler.UIDHash.Count + 1;
+            id = journaler.NextId();
             Label = label;
             journaler.UIDHash[obj] = this;
         }
