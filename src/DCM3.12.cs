@@ -279,8 +279,9 @@ namespace DraveVia
           }
           else
           {
-            // Any other field is journalled through its ToString text.
-            writer.WriteValue(field.GetValue(this).ToString());
+            // Any other field is journalled through its ToString text; an empty generator is
+            // journalled as empty text.
+            writer.WriteValue(Convert.ToString(field.GetValue(this)));
           }
           writer.WriteEndElement();
         }

@@ -429,7 +429,7 @@ namespace DraveVia
             {
                 // Get the fields so that we can journal them
                 FieldInfo[] finfo =
-                    typeof (TransformMatrix).GetFields();
+                    typeof (TransformMatrix).GetFields(BindingFlags.Instance | BindingFlags.NonPublic);
 
                 // Sort this so the ordering is predicatable
                 Array.Sort(finfo, new FieldInfoComparer());

@@ -173,6 +173,32 @@ namespace DraveVia.Tests
         }
 
         [Fact]
+        public void StructArgumentsAreJournaledWithTheirValues()
+        {
+            string file = Path.GetTempFileName();
+            try
+            {
+                using (var journaler = new Journaler(file))
+                using (var dcm = new DCM3(1e-8, 1000, journaler))
+                {
+                    object g = new object();
+                    dcm.AddG(g);
+                    dcm.TransformSpline(g, new DCM3.TransformMatrix(1, 0, 0, 7, 0, 1, 0, 0, 0, 0, 1, 0));
+                    var surface = new DCM3.GeneratedSurfaceData { Type = DCM3.GType.SweepSurface };
+                    dcm.AddGeneratedSurfaceG(new object(), ref surface, out _);
+                }
+                XElement journal = XDocument.Load(file).Root;
+                XElement transform = journal.Elements("Enter").Single(e => ((string)e.Attribute("method")).StartsWith("DCM3.TransformSpline"));
+                Assert.Equal("7", transform.Elements("Arg").Last().Descendants("Item").ElementAt(3).Value);
+                Assert.Contains(journal.Elements("Enter"), e => ((string)e.Attribute("method")).StartsWith("DCM3.AddGeneratedSurfaceG"));
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
         public void ReadXmlRefusesAMalformedElementAndAReaderWithoutADCM()
         {
             using var dcm = new DCM3();
