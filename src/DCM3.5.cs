@@ -759,7 +759,7 @@ public partial class DCM3 : IDisposable, ILoggableProduct
 			}
 			// This runs on both paths, so the result reflects the second enquiry when there was
 			// one and the first otherwise.
-			internalData.UpdateBSFromMarshaled();
+			internalData.CopyMaskedFieldsToExternal( ref gsd, null );
 			// This final BSData from marhaled is returned as is.
 			internalGeneratorBSData = gsd.GeneratorBS.Value;
 			return internalGeneratorBSData; // as the result of inner internal method.

@@ -350,9 +350,9 @@ namespace DraveVia
             // pointers.
             bool result = ToBool (DCM3_add_v_to_e (ds, coeffPtr, Nodes.PointerOf (en), Nodes.PointerOf (vn)));
 
-            // On failure the coefficient node is removed again so no unattached node is left in
-            // Nodes.
-            if (ac != null && !result) {
+            // On failure a coefficient node added by this call is removed again so no unattached
+            // node is left in Nodes; one that earlier terms share stays.
+            if (ac != null && addedCoefficient && !result) {
                 Nodes.Remove (ac);
             }
             

@@ -22,6 +22,12 @@ namespace DraveVia
         /// </summary>
         private readonly Dictionary<string, object> objects = new Dictionary<string, object>();
 
+        /// <summary>
+        /// The callbacks read from the journal and not yet replayed, in the order they were
+        /// called: a callback's element holds those made inside it, before its own answer.
+        /// </summary>
+        private readonly Queue<XElement> frustums = new Queue<XElement>();
+
         public DCM3 DCM { get; }
 
         public JournalXmlReader(XmlReader reader, DCM3 dcm)
@@ -39,16 +45,24 @@ namespace DraveVia
         public bool Read() => reader.Read();
 
         /// <summary>
-        /// Takes the next callback answer of the journal: args holds the callback's arguments in
-        /// the order of its parameters, and the slots of its out and ref parameters are filled
-        /// with the values recorded; the result recorded is returned. A node recorded in such a
+        /// Takes the answer recorded for the next callback, in call order: args holds the
+        /// callback's arguments in the order of its parameters, and the slots of its out and ref
+        /// parameters are filled with the values recorded; the result recorded is returned. A node recorded in such a
         /// slot comes back as the object that this run passed where the journal had its id.
         /// </summary>
         public dynamic ReadFrustum(params object[] args)
         {
-            if (!reader.ReadToFollowing("Answer"))
-                throw new InvalidDataException();
-            XElement answer = (XElement)XNode.ReadFrom(reader);
+            if (frustums.Count == 0)
+            {
+                // ReadToFollowing moves on before it looks, so a callback just after the last one
+                // read is taken where the reader stands.
+                if (!(reader.NodeType == XmlNodeType.Element && reader.Name == "Frustum")
+                    && !reader.ReadToFollowing("Frustum"))
+                    throw new InvalidDataException();
+                foreach (XElement frustum in ((XElement)XNode.ReadFrom(reader)).DescendantsAndSelf("Frustum"))
+                    frustums.Enqueue(frustum);
+            }
+            XElement answer = frustums.Dequeue().Element("Answer");
             int i = 0;
             foreach (XElement arg in answer.Elements("Arg"))
             {

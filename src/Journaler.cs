@@ -15,9 +15,11 @@ namespace DraveVia
         private int lastId;
 
         /// <summary>
-        /// One JournalObject per journaled object, so each is written under the same id.
+        /// One JournalObject per journaled object, so each is written under the same id; objects
+        /// are told apart by reference, as the nodes are.
         /// </summary>
-        public Dictionary<object, JournalObject> UIDHash { get; } = new Dictionary<object, JournalObject>();
+        public Dictionary<object, JournalObject> UIDHash { get; } =
+            new Dictionary<object, JournalObject>(ReferenceEqualityComparer.Instance);
 
         /// <summary>
         /// The writer of the journal; null once the journal is closed.

@@ -355,6 +355,8 @@ namespace DraveVia.Tests
             dcm.AddV(bound, d);
             dcm.AddE(linear, -11.0);
             dcm.AddVToE(c, linear, free);
+            // A repeated term is refused; the coefficient stays with the first.
+            Assert.False(dcm.AddVToE(c, linear, free));
             dcm.AddVToE(1.0, linear, bound);
             dcm.AddE(curved);
             dcm.AddVToE(2.0, curved, free);

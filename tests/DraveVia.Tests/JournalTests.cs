@@ -26,6 +26,8 @@ namespace DraveVia.Tests
             public override string ToString() => Name;
         }
 
+        private sealed record Twin(string Name);
+
         /// <summary>Two points, a plane 2 below the second, and the two distances between them.</summary>
         private static Node[] Model()
         {
@@ -70,12 +72,23 @@ namespace DraveVia.Tests
             return n.Skip(3).Select(d => $"{dcm.StatusD(d)} {dcm.MeasuredValue(d, out double m)} {m}").ToArray();
         }
 
-        /// <summary>The session on a DCM3 that journals through journaler, disposed at the end.</summary>
-        private static string[] Record(Journaler journaler)
+        /// <summary>
+        /// The session on a DCM3 that journals through journaler, disposed at the end; with tasks,
+        /// the geometry is read inside RunMultipleTasks, task by task.
+        /// </summary>
+        private static string[] Record(Journaler journaler, bool tasks = false)
         {
             using var dcm = new DCM3(1e-8, 1000, journaler);
             var n = Model();
-            dcm.Frustum = Answers(n[2]);
+            var frustum = Answers(n[2]);
+            if (tasks)
+                frustum.RunMultipleTasks = (x, m) =>
+                {
+                    for (int i = 0; i < m.NumberOfTasks; i++)
+                        m.RunSingleTask(i);
+                    return DCM3.FOutcome.OK;
+                };
+            dcm.Frustum = frustum;
             string[] results = Session(dcm, n);
             dcm.GetDOfG(n[1], out _);
             return results;
@@ -131,15 +144,17 @@ namespace DraveVia.Tests
             }
         }
 
-        [Fact]
-        public void ReplayedAnswersGiveTheRecordedStatusesAndMeasures()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void ReplayedAnswersGiveTheRecordedStatusesAndMeasures(bool tasks)
         {
             string file = Path.GetTempFileName();
             try
             {
                 string[] recorded;
                 using (var journaler = new Journaler(file))
-                    recorded = Record(journaler);
+                    recorded = Record(journaler, tasks);
                 using var dcm = new DCM3();
                 var xml = XmlReader.Create(file);
                 using var reader = new JournalXmlReader(xml, dcm);
@@ -183,11 +198,17 @@ namespace DraveVia.Tests
                 {
                     object g = new object();
                     dcm.AddG(g);
+                    dcm.AddG(new Twin("t"));
+                    dcm.AddG(new Twin("t"));
                     dcm.TransformSpline(g, new DCM3.TransformMatrix(1, 0, 0, 7, 0, 1, 0, 0, 0, 0, 1, 0));
                     var surface = new DCM3.GeneratedSurfaceData { Type = DCM3.GType.SweepSurface };
                     dcm.AddGeneratedSurfaceG(new object(), ref surface, out _);
                 }
                 XElement journal = XDocument.Load(file).Root;
+                // Nodes equal by value are two nodes, with two ids.
+                Assert.Equal(2, journal.Elements("Enter").Elements("Arg")
+                    .Where(a => (string)a.Attribute("type") == typeof(Twin).ToString())
+                    .Select(a => (string)a.Attribute("id")).Distinct().Count());
                 XElement transform = journal.Elements("Enter").Single(e => ((string)e.Attribute("method")).StartsWith("DCM3.TransformSpline"));
                 Assert.Equal("7", transform.Elements("Arg").Last().Descendants("Item").ElementAt(3).Value);
                 Assert.Contains(journal.Elements("Enter"), e => ((string)e.Attribute("method")).StartsWith("DCM3.AddGeneratedSurfaceG"));

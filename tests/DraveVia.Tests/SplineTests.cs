@@ -281,6 +281,24 @@ namespace DraveVia.Tests
             Assert.Equal(GeneratedSurfaceStatus.Ok, dcm.UpdateGeneratedSurface(sweep, ref update));
             dcm.GeneratedSurfaceEvaluator(sweep, 1, 0.5, 0, DiscontinuitySide.Upper, out p);
             Near(new double[] { 3, 3.5, 0.5 }, p);
+
+            // A generator that holds interpolation data and is made dependent on it: its five
+            // control points are those the interpolation types fix, not one a condition.
+            var held = Cubic();
+            held.DataMask |= BSDataMask.Dependence | BSDataMask.InterpN | BSDataMask.InterpTypes | BSDataMask.InterpParameters;
+            held.Dependence = BSDependence.CP;
+            held.InterpN = 6;
+            held.InterpTypes = new[] { BSIType.Coi, BSIType.Unit, BSIType.Deriv1Len, BSIType.Coi, BSIType.Coi, BSIType.Coi };
+            held.InterpParameters = new double[] { 0, 0, 0, 1, 1.5, 2 };
+            var interpolated = new Node("interpolated");
+            gen.GeneratorBS = held;
+            Assert.True(dcm.AddGeneratedSurfaceG(interpolated, ref gen, out status));
+            var dependent = new GeneratedSurfaceData
+            {
+                GenSurfDataMask = GeneratedSurfaceDataMask.GeneratorBS,
+                GeneratorBS = new BSData { DataMask = BSDataMask.Dependence | BSDataMask.CPVectors, Dependence = BSDependence.Interp, CPVectors = Points }
+            };
+            dcm.UpdateGeneratedSurface(interpolated, ref dependent);
         }
 
         [Fact]
