@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Runtime.CompilerServices;
 
 namespace DraveVia {
 	/// <summary>
@@ -12,15 +11,10 @@ namespace DraveVia {
 	internal class NodesContainer : ITypeEnquiry, ITranslator {
 		private enum Kind { Geometry, Parameter, Dimension, Radius, Variable, Equation, Coefficient }
 
-		private class ReferenceComparer : IEqualityComparer<object> {
-			public new bool Equals(object x, object y) => ReferenceEquals(x, y);
-			public int GetHashCode(object obj) => RuntimeHelpers.GetHashCode(obj);
-		}
-
 		internal delegate void ChangePointerDelegate(Container ds, IntPtr CONPtr, IntPtr AppPtr);
 
-		private readonly Dictionary<object, IntPtr> pointers = new Dictionary<object, IntPtr>(new ReferenceComparer());
-		private readonly Dictionary<object, Kind> kinds = new Dictionary<object, Kind>(new ReferenceComparer());
+		private readonly Dictionary<object, IntPtr> pointers = new Dictionary<object, IntPtr>(ReferenceEqualityComparer.Instance);
+		private readonly Dictionary<object, Kind> kinds = new Dictionary<object, Kind>(ReferenceEqualityComparer.Instance);
 		private readonly Dictionary<IntPtr, object> objects = new Dictionary<IntPtr, object>();
 		private readonly Dictionary<Kind, TypeFunctions> functions = new Dictionary<Kind, TypeFunctions>();
 		private long lastAppPointer;
