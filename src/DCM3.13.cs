@@ -144,6 +144,7 @@ namespace DraveVia
                                                                           );
 
                 // reset the marshalable!
+                BSGen.Dispose();
                 BSGen = new DisposableUnmanagedStruct<InternalBSData.Marshalable>(
                                                                   internalBSData.marshaled
                                                                                  );
@@ -246,9 +247,10 @@ namespace DraveVia
                         Direction.Dispose();
                         Basepoint.Dispose();
 
-                        // Disposing BSGen frees the native struct only; the InternalBSData arrays
-                        // it points to are not disposed here.
+                        // BSGen holds the native struct; the InternalBSData arrays it points to
+                        // go with internalBSData.
                         BSGen.Dispose();
+                        internalBSData?.Dispose();
                     }
 
                     // Call the appropriate methods to clean up 

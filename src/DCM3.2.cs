@@ -149,7 +149,7 @@ namespace DraveVia
             int ret = DCM3_get_overdefined_region(ds, region, out od_region_type, 0, IntPtr.Zero);
             if (ret > 0)
             {
-                var piece_data_ptr_list = new DisposableUnmanagedArray<DCM3_piece_data>(ret);
+                using var piece_data_ptr_list = new DisposableUnmanagedArray<DCM3_piece_data>(ret);
                 // The second call fills a buffer sized exactly to the count from the first call.
                 // The count is not re-read, so the region must not change between the two calls.
                 DCM3_get_overdefined_region(ds, region, out od_region_type, ret, piece_data_ptr_list);
@@ -175,7 +175,7 @@ namespace DraveVia
             int ret = DCM3_get_pieces(ds, uid, 0, IntPtr.Zero);
             if (ret > 0)
             {
-                var piece_data_ptr_list = new DisposableUnmanagedArray<DCM3_piece_data>(ret);
+                using var piece_data_ptr_list = new DisposableUnmanagedArray<DCM3_piece_data>(ret);
                 DCM3_get_pieces(ds, uid, ret, piece_data_ptr_list);
                 var pcs = (DCM3_piece_data[])piece_data_ptr_list;
                 piece_data_array = pcs.Select(x => new PieceData(this.Nodes, x)).ToArray();

@@ -504,10 +504,9 @@ internal EllipseParameter ellipse_dimension_parameter_internal(IntPtr uid_d,IntP
 Logger.FrustumFunctionEnter(this,EllipseDimensionParameterMethod);
 var frustum_uid_d_object=Nodes.ObjectOf(uid_d);
 var frustum_uid_g_object=Nodes.ObjectOf(uid_g);
-// t starts at 0 on the managed side rather than taking the engine's incoming value, so the handler
-// never sees what the engine passed in through ref t. The result goes back to the caller only
-// after the leave log.
-R frustum_t=0;
+// t starts at the engine's incoming value. The result goes back to the caller only after the
+// leave log.
+R frustum_t=t;
 // Log input: variables, data members and formatted object: name, Id, type...
 Logger.FrustumFunctionCall(this,EllipseDimensionParameterMethod,frustum_uid_d_object,frustum_uid_g_object,frustum_t);
 //----------------------------------------------------------------------------

@@ -33,10 +33,9 @@ namespace DraveVia
                     // leaves that callback unset rather than making the lookups below throw
                     // KeyNotFoundException.
                     dic.Add(field.Name, false);
-                    // Because "this" is a struct, SetValue receives a boxed copy, so this call
-                    // does not change the fields of this instance; the fields are cleared only by
-                    // the assignments further down.
-                    field.SetValue(this, null);
+                    // "this" is a struct, so the field is cleared through a reference to it;
+                    // SetValue would clear a boxed copy.
+                    field.SetValueDirect(__makeref(this), null);
                 }
 
                 // Each child must have the exact shape <Name>true|false</Name>; any comment,
@@ -397,9 +396,9 @@ namespace DraveVia
                 {
                     EllipseDimensionParameter = (object x, object y, ref double z) =>
                     {
-                        // z is a ref parameter, but its incoming value is not passed on: slot 2
-                        // starts at 0 and the replayed value overwrites z.
-                        object[] obj = { x, y, 0 };
+                        // z is a ref parameter: slot 2 starts at its incoming value and the
+                        // replayed value overwrites z.
+                        object[] obj = { x, y, z };
                         var o = reader.ReadFrustum(obj);
                         z = (double)obj[2];
                         return (DCM3.EllipseParameter)o;

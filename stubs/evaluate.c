@@ -641,14 +641,14 @@ static void read_geometry(dcm_system *s, dcm_node *g)
 
 /*
  * A dimension or radius: its type and value, then once each the other dimension callbacks the
- * application registered, those about a geometry once for each of its geometries; then its
- * measure.
+ * application registered, those about a geometry once for each of its geometries (an ellipse's
+ * parameter starts from the help parameter); then its measure.
  */
 static void read_dimension(dcm_system *s, dcm_node *d)
 {
     ev_node *e = node_ev(d);
     void *ad = d->app, *gn = NULL;
-    double dir[3], multipliers[3], t = 0.0;
+    double dir[3], multipliers[3];
     int ends = ends_of(d);
     int ok = need(s, FN_DIMENSION_TYPE, "dimension_type") & need(s, FN_DIMENSION_VALUE, "dimension_value");
     if (ok) {
@@ -686,7 +686,7 @@ static void read_dimension(dcm_system *s, dcm_node *d)
         if (s->fn[FN_DIMENSION_PARAMETERS] != NULL)
             CALL(s, FN_DIMENSION_PARAMETERS, fn_help_parameters)(&e->help_u[k], &e->help_v[k], ad, ag);
         if (s->fn[FN_ELLIPSE_DIMENSION_PARAMETER] != NULL)
-            CALL(s, FN_ELLIPSE_DIMENSION_PARAMETER, fn_ellipse_parameter)(ad, ag, &t);
+            CALL(s, FN_ELLIPSE_DIMENSION_PARAMETER, fn_ellipse_parameter)(ad, ag, &e->help_parameter[k]);
     }
     e->measured = !ok || ends == 3 ? MEAS_CANNOT_MEASURE
                   : measure(e->dtype, node_ev(d->g[0]), ends == 2 ? node_ev(d->g[1]) : NULL, &e->measure);

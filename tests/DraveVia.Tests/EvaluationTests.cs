@@ -332,12 +332,14 @@ namespace DraveVia.Tests
             frustum.DimensionParameter = (x, g) => g == p1 ? 0.25 : 0.75;
             frustum.DimensionParameterUpdate = (t, x, g) => app.Told.Add($"{g} parameter {t}");
             frustum.DimensionParameters = (out double u, out double v, object x, object g) => { u = 1; v = g == p1 ? 2 : 3; };
+            frustum.EllipseDimensionParameter = (object x, object g, ref double t) =>
+                { app.Told.Add($"{g} ellipse from {t}"); return DCM3.EllipseParameter.Parameter; };
             dcm.Frustum = frustum;
 
             dcm.Evaluate(Standard);
 
-            Assert.Equal(new[] { "align", "half space p1", "half space p2", "p1 point 0 0", "p1 parameter 0.25", "p2 point 3 4",
-                                 "p2 parameter 0.75" }, app.Told.Where(l => !l.Contains("Unknown") && !l.StartsWith("d ")));
+            Assert.Equal(new[] { "align", "half space p1", "p1 ellipse from 0.25", "half space p2", "p2 ellipse from 0.75",
+                                 "p1 point 0 0", "p1 parameter 0.25", "p2 point 3 4", "p2 parameter 0.75" }, app.Told.Where(l => !l.Contains("Unknown") && !l.StartsWith("d ")));
             dcm.HelpPoint(p2, d, out var point);
             Assert.Equal((3.0, 4.0), (point.X, point.Y));
             Assert.Equal(0.25, dcm.HelpParameter(p1, d));
