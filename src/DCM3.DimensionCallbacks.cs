@@ -2,16 +2,12 @@ namespace DraveVia {
 using System;
 using System.Runtime.InteropServices;
 
-using R=System.Double;
-using I=System.Int32;
-using SI=System.Int32;
-
 partial class DCM3:IDisposable,ILoggableProduct { 
 /// <summary>
 /// Bridge for cone data: maps the native handle to its object, asks the handler for the apex point,
 /// axis and three scalars, and copies both vectors into the engine's three-element arrays.
 /// </summary>
-internal void cone_data_internal(IntPtr uid,[Out,MarshalAs(UnmanagedType.LPArray,SizeConst=3)]R[] pt,[Out,MarshalAs(UnmanagedType.LPArray,SizeConst=3)]R[] dir,out R r,out R s,out R c) {
+internal void cone_data_internal(IntPtr uid,[Out,MarshalAs(UnmanagedType.LPArray,SizeConst=3)]double[] pt,[Out,MarshalAs(UnmanagedType.LPArray,SizeConst=3)]double[] dir,out double r,out double s,out double c) {
 // Log entry
 Logger.FrustumFunctionEnter(this,ConeDataMethod);
 var frustum_uid_object=Nodes.ObjectOf(uid);
@@ -38,7 +34,7 @@ Logger.FrustumFunctionLeave(this,ConeDataMethod,null,frustum_uid_object,frustum_
 /// Same pattern as cone_data_internal for a torus. The centre and axis are copied as three doubles
 /// each, and the radii and type pass straight through as out values.
 /// </summary>
-internal void torus_data_internal(IntPtr uid,[Out,MarshalAs(UnmanagedType.LPArray,SizeConst=3)]R[] cen,[Out,MarshalAs(UnmanagedType.LPArray,SizeConst=3)]R[] ax,out R maj_r,out R min_r,out TorusType type) {
+internal void torus_data_internal(IntPtr uid,[Out,MarshalAs(UnmanagedType.LPArray,SizeConst=3)]double[] cen,[Out,MarshalAs(UnmanagedType.LPArray,SizeConst=3)]double[] ax,out double maj_r,out double min_r,out TorusType type) {
 // Log entry
 Logger.FrustumFunctionEnter(this,TorusDataMethod);
 var frustum_uid_object=Nodes.ObjectOf(uid);
@@ -63,7 +59,7 @@ Logger.FrustumFunctionLeave(this,TorusDataMethod,null,frustum_uid_object,frustum
 /// Ellipse data: three vectors, the centre, normal axis and major axis, are each copied into a
 /// three-element engine array. The two radii pass straight through.
 /// </summary>
-internal void ellipse_data_internal(IntPtr uid,[Out,MarshalAs(UnmanagedType.LPArray,SizeConst=3)]R[] cen,[Out,MarshalAs(UnmanagedType.LPArray,SizeConst=3)]R[] ax,[Out,MarshalAs(UnmanagedType.LPArray,SizeConst=3)]R[] maj_ax,out R maj_r,out R min_r) {
+internal void ellipse_data_internal(IntPtr uid,[Out,MarshalAs(UnmanagedType.LPArray,SizeConst=3)]double[] cen,[Out,MarshalAs(UnmanagedType.LPArray,SizeConst=3)]double[] ax,[Out,MarshalAs(UnmanagedType.LPArray,SizeConst=3)]double[] maj_ax,out double maj_r,out double min_r) {
 // Log entry
 Logger.FrustumFunctionEnter(this,EllipseDataMethod);
 var frustum_uid_object=Nodes.ObjectOf(uid);
@@ -89,7 +85,7 @@ Logger.FrustumFunctionLeave(this,EllipseDataMethod,null,frustum_uid_object,frust
 /// Pattern data: the value passes straight through, and the direction and point are copied into the
 /// engine's three-element arrays.
 /// </summary>
-internal void pattern_data_internal(IntPtr uid,out R value,[Out,MarshalAs(UnmanagedType.LPArray,SizeConst=3)]R[] dir,[Out,MarshalAs(UnmanagedType.LPArray,SizeConst=3)]R[] pt) {
+internal void pattern_data_internal(IntPtr uid,out double value,[Out,MarshalAs(UnmanagedType.LPArray,SizeConst=3)]double[] dir,[Out,MarshalAs(UnmanagedType.LPArray,SizeConst=3)]double[] pt) {
 // Log entry
 Logger.FrustumFunctionEnter(this,PatternDataMethod);
 var frustum_uid_object=Nodes.ObjectOf(uid);
@@ -149,7 +145,7 @@ return frustum_dtype;
 //----------------------------------------------------------------------------
 }
 
-internal R dimension_value_internal(IntPtr uid) {
+internal double dimension_value_internal(IntPtr uid) {
 // Log entry
 Logger.FrustumFunctionEnter(this,DimensionValueMethod);
 var frustum_uid_object=Nodes.ObjectOf(uid);
@@ -158,7 +154,7 @@ Logger.FrustumFunctionCall(this,DimensionValueMethod,frustum_uid_object);
 //----------------------------------------------------------------------------
 // Body of method
 //
-R frustum_val=fFrustumDelegates.DimensionValue(frustum_uid_object);
+double frustum_val=fFrustumDelegates.DimensionValue(frustum_uid_object);
 
 Logger.FrustumFunctionLeave(this,DimensionValueMethod,frustum_val,frustum_uid_object);
 return frustum_val;
@@ -171,7 +167,7 @@ return frustum_val;
 /// The new pattern value is logged in the call log before it is handed on, so the log records what
 /// the engine sent even if the handler throws.
 /// </summary>
-internal void pattern_new_value_internal(R val,IntPtr uid) {
+internal void pattern_new_value_internal(double val,IntPtr uid) {
 // Log entry
 Logger.FrustumFunctionEnter(this,PatternNewValueMethod);
 var frustum_uid_object=Nodes.ObjectOf(uid);
@@ -192,7 +188,7 @@ Logger.FrustumFunctionLeave(this,PatternNewValueMethod,null,val,frustum_uid_obje
 /// multipliers is a raw native pointer with no marshalling size, so the length comes only from
 /// n_mult, which is passed to the handler and to the copy below.
 /// </summary>
-internal void pattern_multipliers_internal(IntPtr uid,I n_mult,[Out]IntPtr multipliers) {
+internal void pattern_multipliers_internal(IntPtr uid,int n_mult,[Out]IntPtr multipliers) {
 // Log entry
 Logger.FrustumFunctionEnter(this,PatternMultipliersMethod);
 var frustum_uid_object=Nodes.ObjectOf(uid);
@@ -223,17 +219,17 @@ Logger.FrustumFunctionCall(this,DimensionBoundsMethod,frustum_uid_object);
 // Body of method
 //
 bool frustum_has_min;
-R frustum_vmin;
+double frustum_vmin;
 bool frustum_has_max;
-R frustum_vmax;
+double frustum_vmax;
 fFrustumDelegates.DimensionBounds(frustum_uid_object,out frustum_has_min,out frustum_vmin,out frustum_has_max,out frustum_vmax);
 
 // Each of the four out pointers may be zero, meaning the engine does not want that value; only
 // non-zero pointers are written. The has flags cross as 32-bit ints, 1 or 0, not as managed bools.
-if (phas_min!=IntPtr.Zero) Marshal.Copy(new I[1] { frustum_has_min?1:0},0,phas_min,1);
-if (pmin!=IntPtr.Zero) Marshal.Copy(new R[1] { frustum_vmin},0,pmin,1);
-if (phas_max!=IntPtr.Zero) Marshal.Copy(new I[1] { frustum_has_max?1:0},0,phas_max,1);
-if (pmax!=IntPtr.Zero) Marshal.Copy(new R[1] { frustum_vmax},0,pmax,1);
+if (phas_min!=IntPtr.Zero) Marshal.Copy(new int[1] { frustum_has_min?1:0},0,phas_min,1);
+if (pmin!=IntPtr.Zero) Marshal.Copy(new double[1] { frustum_vmin},0,pmin,1);
+if (phas_max!=IntPtr.Zero) Marshal.Copy(new int[1] { frustum_has_max?1:0},0,phas_max,1);
+if (pmax!=IntPtr.Zero) Marshal.Copy(new double[1] { frustum_vmax},0,pmax,1);
 
 Logger.FrustumFunctionLeave(this,DimensionBoundsMethod,null,frustum_uid_object,frustum_has_min,frustum_vmin,frustum_has_max,frustum_vmax);
 //
@@ -381,7 +377,7 @@ return frustum_dimto;
 /// The help point comes out through hpt, three doubles. The HelpPoints result says how the engine
 /// should use it.
 /// </summary>
-internal HelpPoints dimension_point_internal([Out,MarshalAs(UnmanagedType.LPArray,SizeConst=3)]R[] hpt,IntPtr ad,IntPtr ag) {
+internal HelpPoints dimension_point_internal([Out,MarshalAs(UnmanagedType.LPArray,SizeConst=3)]double[] hpt,IntPtr ad,IntPtr ag) {
 // Log entry
 Logger.FrustumFunctionEnter(this,DimensionPointMethod);
 Position frustum_pt;
@@ -402,7 +398,7 @@ return frustum_hpt;
 //----------------------------------------------------------------------------
 }
 
-internal void dimension_point_update_internal([MarshalAs(UnmanagedType.LPArray,SizeConst=3)]R[] hpt,IntPtr ad,IntPtr ag) {
+internal void dimension_point_update_internal([MarshalAs(UnmanagedType.LPArray,SizeConst=3)]double[] hpt,IntPtr ad,IntPtr ag) {
 // Log entry
 Logger.FrustumFunctionEnter(this,DimensionPointUpdateMethod);
 var frustum_ad_object=Nodes.ObjectOf(ad);
@@ -423,7 +419,7 @@ Logger.FrustumFunctionLeave(this,DimensionPointUpdateMethod,null,frustum_hpt,fru
 //----------------------------------------------------------------------------
 }
 
-internal R dimension_parameter_internal(IntPtr uid_d,IntPtr uid_g) {
+internal double dimension_parameter_internal(IntPtr uid_d,IntPtr uid_g) {
 // Log entry
 Logger.FrustumFunctionEnter(this,DimensionParameterMethod);
 var frustum_uid_d_object=Nodes.ObjectOf(uid_d);
@@ -433,7 +429,7 @@ Logger.FrustumFunctionCall(this,DimensionParameterMethod,frustum_uid_d_object,fr
 //----------------------------------------------------------------------------
 // Body of method
 //
-R frustum_hpar=fFrustumDelegates.DimensionParameter(frustum_uid_d_object,frustum_uid_g_object);
+double frustum_hpar=fFrustumDelegates.DimensionParameter(frustum_uid_d_object,frustum_uid_g_object);
 
 Logger.FrustumFunctionLeave(this,DimensionParameterMethod,frustum_hpar,frustum_uid_d_object,frustum_uid_g_object);
 return frustum_hpar;
@@ -442,7 +438,7 @@ return frustum_hpar;
 //----------------------------------------------------------------------------
 }
 
-internal void dimension_parameter_update_internal(R hpar,IntPtr uid_d,IntPtr uid_g) {
+internal void dimension_parameter_update_internal(double hpar,IntPtr uid_d,IntPtr uid_g) {
 // Log entry
 Logger.FrustumFunctionEnter(this,DimensionParameterUpdateMethod);
 var frustum_uid_d_object=Nodes.ObjectOf(uid_d);
@@ -463,7 +459,7 @@ Logger.FrustumFunctionLeave(this,DimensionParameterUpdateMethod,null,hpar,frustu
 /// <summary>
 /// u and v are out values filled straight by the handler; they are logged only after it returns.
 /// </summary>
-internal void dimension_parameters_internal(out R u,out R v,IntPtr uid_d,IntPtr uid_g) {
+internal void dimension_parameters_internal(out double u,out double v,IntPtr uid_d,IntPtr uid_g) {
 // Log entry
 Logger.FrustumFunctionEnter(this,DimensionParametersMethod);
 var frustum_uid_d_object=Nodes.ObjectOf(uid_d);
@@ -481,7 +477,7 @@ Logger.FrustumFunctionLeave(this,DimensionParametersMethod,null,u,v,frustum_uid_
 //----------------------------------------------------------------------------
 }
 
-internal void dimension_parameters_update_internal(R u,R v,IntPtr uid_d,IntPtr uid_g) {
+internal void dimension_parameters_update_internal(double u,double v,IntPtr uid_d,IntPtr uid_g) {
 // Log entry
 Logger.FrustumFunctionEnter(this,DimensionParametersUpdateMethod);
 var frustum_uid_d_object=Nodes.ObjectOf(uid_d);
@@ -499,14 +495,14 @@ Logger.FrustumFunctionLeave(this,DimensionParametersUpdateMethod,null,u,v,frustu
 //----------------------------------------------------------------------------
 }
 
-internal EllipseParameter ellipse_dimension_parameter_internal(IntPtr uid_d,IntPtr uid_g,ref R t) {
+internal EllipseParameter ellipse_dimension_parameter_internal(IntPtr uid_d,IntPtr uid_g,ref double t) {
 // Log entry
 Logger.FrustumFunctionEnter(this,EllipseDimensionParameterMethod);
 var frustum_uid_d_object=Nodes.ObjectOf(uid_d);
 var frustum_uid_g_object=Nodes.ObjectOf(uid_g);
 // t starts at the engine's incoming value. The result goes back to the caller only after the
 // leave log.
-R frustum_t=t;
+double frustum_t=t;
 // Log input: variables, data members and formatted object: name, Id, type...
 Logger.FrustumFunctionCall(this,EllipseDimensionParameterMethod,frustum_uid_d_object,frustum_uid_g_object,frustum_t);
 //----------------------------------------------------------------------------
@@ -542,7 +538,7 @@ return frustum_dtype;
 //----------------------------------------------------------------------------
 }
 
-internal DirectedType directed_distance_internal(IntPtr ad,[Out,MarshalAs(UnmanagedType.LPArray,SizeConst=3)]R[] dir,out IntPtr gn) {
+internal DirectedType directed_distance_internal(IntPtr ad,[Out,MarshalAs(UnmanagedType.LPArray,SizeConst=3)]double[] dir,out IntPtr gn) {
 // Log entry
 Logger.FrustumFunctionEnter(this,DirectedDistanceMethod);
 // dir and gn get defaults before the handler runs, so the call log and the leave log always have
@@ -637,7 +633,7 @@ Logger.FrustumFunctionLeave(this,RSatisfiedStatusMethod,null,status,frustum_ar_o
 /// mat holds sixteen doubles (SizeConst=16) and is wrapped as a TransformMatrix before it reaches
 /// the handler.
 /// </summary>
-internal void transform_internal([MarshalAs(UnmanagedType.LPArray,SizeConst=16)]R[] mat,IntPtr uid) {
+internal void transform_internal([MarshalAs(UnmanagedType.LPArray,SizeConst=16)]double[] mat,IntPtr uid) {
 // Log entry
 Logger.FrustumFunctionEnter(this,TransformMethod);
 var frustum_uid_object=Nodes.ObjectOf(uid);
@@ -659,7 +655,7 @@ Logger.FrustumFunctionLeave(this,TransformMethod,null,frustum_mat,frustum_uid_ob
 /// The set-value notices (radius, minor radius, half angle) all follow this shape: the value is
 /// logged, handed to the handler with the object, and nothing is returned.
 /// </summary>
-internal void set_radius_internal(R rad,IntPtr uid) {
+internal void set_radius_internal(double rad,IntPtr uid) {
 // Log entry
 Logger.FrustumFunctionEnter(this,SetRadiusMethod);
 var frustum_uid_object=Nodes.ObjectOf(uid);
@@ -676,7 +672,7 @@ Logger.FrustumFunctionLeave(this,SetRadiusMethod,null,rad,frustum_uid_object);
 //----------------------------------------------------------------------------
 }
 
-internal void set_minor_radius_internal(R rad,IntPtr uid) {
+internal void set_minor_radius_internal(double rad,IntPtr uid) {
 // Log entry
 Logger.FrustumFunctionEnter(this,SetMinorRadiusMethod);
 var frustum_uid_object=Nodes.ObjectOf(uid);
@@ -693,7 +689,7 @@ Logger.FrustumFunctionLeave(this,SetMinorRadiusMethod,null,rad,frustum_uid_objec
 //----------------------------------------------------------------------------
 }
 
-internal void set_half_angle_internal(R ang,IntPtr uid) {
+internal void set_half_angle_internal(double ang,IntPtr uid) {
 // Log entry
 Logger.FrustumFunctionEnter(this,SetHalfAngleMethod);
 var frustum_uid_object=Nodes.ObjectOf(uid);
@@ -765,7 +761,7 @@ Logger.FrustumFunctionLeave(this,NewUnderdefinedStatusMethod,null,old_status,new
 /// Sweep limits: t_low and t_up are filled by the handler. The ParametricType result says how the
 /// engine treats that range.
 /// </summary>
-internal ParametricType sweep_limits_internal(out R t_low,out R t_up,IntPtr ag) {
+internal ParametricType sweep_limits_internal(out double t_low,out double t_up,IntPtr ag) {
 // Log entry
 Logger.FrustumFunctionEnter(this,SweepLimitsMethod);
 var frustum_ag_object=Nodes.ObjectOf(ag);
@@ -783,7 +779,7 @@ return frustum_ptype;
 //----------------------------------------------------------------------------
 }
 
-internal void sweep_evaluator_internal([Out,MarshalAs(UnmanagedType.LPArray,SizeConst=3)]R[] pt,[Out,MarshalAs(UnmanagedType.LPArray,SizeConst=3)]R[] p1,[Out,MarshalAs(UnmanagedType.LPArray,SizeConst=3)]R[] p2,IntPtr ag,R t) {
+internal void sweep_evaluator_internal([Out,MarshalAs(UnmanagedType.LPArray,SizeConst=3)]double[] pt,[Out,MarshalAs(UnmanagedType.LPArray,SizeConst=3)]double[] p1,[Out,MarshalAs(UnmanagedType.LPArray,SizeConst=3)]double[] p2,IntPtr ag,double t) {
 // Log entry
 Logger.FrustumFunctionEnter(this,SweepEvaluatorMethod);
 Position frustum_pt;
@@ -807,7 +803,7 @@ Logger.FrustumFunctionLeave(this,SweepEvaluatorMethod,null,frustum_pt,frustum_p1
 //----------------------------------------------------------------------------
 }
 
-internal void sweep_direction_internal([Out,MarshalAs(UnmanagedType.LPArray,SizeConst=3)]R[] dir,IntPtr uid) {
+internal void sweep_direction_internal([Out,MarshalAs(UnmanagedType.LPArray,SizeConst=3)]double[] dir,IntPtr uid) {
 // Log entry
 Logger.FrustumFunctionEnter(this,SweepDirectionMethod);
 Vector frustum_dir;
@@ -830,7 +826,7 @@ Logger.FrustumFunctionLeave(this,SweepDirectionMethod,null,frustum_dir,frustum_u
 /// Must run before sweep_discon_values_internal for the same ag, because the stored count is what
 /// that method sizes its output to.
 /// </summary>
-internal SI sweep_n_discons_internal(IntPtr ag) {
+internal int sweep_n_discons_internal(IntPtr ag) {
 // Log entry
 Logger.FrustumFunctionEnter(this,SweepNDisconsMethod);
 var frustum_ag_object=Nodes.ObjectOf(ag);
@@ -839,7 +835,7 @@ Logger.FrustumFunctionCall(this,SweepNDisconsMethod,frustum_ag_object);
 //----------------------------------------------------------------------------
 // Body of method
 //
-SI frustum_ndisc=fFrustumDelegates.SweepNDiscons(frustum_ag_object);
+int frustum_ndisc=fFrustumDelegates.SweepNDiscons(frustum_ag_object);
 // The count is stored against the raw native handle ag, not the managed object, because
 // sweep_discon_values_internal later looks it up by the same handle to size the values it writes
 // back. Changing the key on one side only breaks that pairing.
@@ -856,7 +852,7 @@ internal void sweep_discon_values_internal(IntPtr ag,IntPtr unmanaged_values) {
 // Log entry
 Logger.FrustumFunctionEnter(this,SweepDisconValuesMethod);
 var frustum_ag_object=Nodes.ObjectOf(ag);
-R[] frustum_values;
+double[] frustum_values;
 // Log input: variables, data members and formatted object: name, Id, type...
 Logger.FrustumFunctionCall(this,SweepDisconValuesMethod,frustum_ag_object);
 //----------------------------------------------------------------------------
@@ -882,7 +878,7 @@ Logger.FrustumFunctionLeave(this,SweepDisconValuesMethod,null,frustum_ag_object,
 /// Data at one discontinuity: dcon_indx picks the discontinuity, and side says which side of it to
 /// evaluate at parameter t.
 /// </summary>
-internal void sweep_discon_data_internal([Out,MarshalAs(UnmanagedType.LPArray,SizeConst=3)]R[] pt,[Out,MarshalAs(UnmanagedType.LPArray,SizeConst=3)]R[] p1,[Out,MarshalAs(UnmanagedType.LPArray,SizeConst=3)]R[] p2,IntPtr ag,SI dcon_indx,R t,DiscontinuitySide side) {
+internal void sweep_discon_data_internal([Out,MarshalAs(UnmanagedType.LPArray,SizeConst=3)]double[] pt,[Out,MarshalAs(UnmanagedType.LPArray,SizeConst=3)]double[] p1,[Out,MarshalAs(UnmanagedType.LPArray,SizeConst=3)]double[] p2,IntPtr ag,int dcon_indx,double t,DiscontinuitySide side) {
 // Log entry
 Logger.FrustumFunctionEnter(this,SweepDisconDataMethod);
 Position frustum_pt;
@@ -909,7 +905,7 @@ Logger.FrustumFunctionLeave(this,SweepDisconDataMethod,null,frustum_pt,frustum_p
 /// <summary>
 /// Same contract as sweep_limits_internal, for spin.
 /// </summary>
-internal ParametricType spin_limits_internal(out R t_low,out R t_up,IntPtr ag) {
+internal ParametricType spin_limits_internal(out double t_low,out double t_up,IntPtr ag) {
 // Log entry
 Logger.FrustumFunctionEnter(this,SpinLimitsMethod);
 var frustum_ag_object=Nodes.ObjectOf(ag);
