@@ -492,7 +492,7 @@ namespace DraveVia
                 cachedJournalFile = new File(
                     (ptr, size, count, stream) =>
                     {
-                        int length = checked((int)((ulong)size * (ulong)count));
+                        int length = checked((int)(size * count));
                         writer.Write(Marshal.PtrToStringAnsi(ptr, length));
                         return count;
                     },

@@ -526,7 +526,7 @@ namespace DraveVia
             fFrustumDelegates.PointPoint(out position, pn);
             // Only the first three components are copied. Position.ToArray must therefore return
             // at least three elements, or Array.Copy throws inside the native callback.
-            Array.Copy(position.ToArray(), (Array)pt, 3);
+            Array.Copy(position.ToArray(), pt, 3);
             Logger.FrustumFunctionLeave(this, PointPointMethod, null, position, pn);
         }
         internal void line_point_internal([Out, MarshalAs(UnmanagedType.LPArray, SizeConst = 3)] double[] pt, IntPtr uid)
@@ -536,7 +536,7 @@ namespace DraveVia
             Object ln = this.Nodes.ObjectOf(uid);
             Logger.FrustumFunctionCall(this, LinePointMethod, ln);
             fFrustumDelegates.LinePoint(out position, ln);
-            Array.Copy(position.ToArray(), (Array)pt, 3);
+            Array.Copy(position.ToArray(), pt, 3);
             Logger.FrustumFunctionLeave(this, LinePointMethod, null, position, ln);
         }
         internal void line_direction_internal([Out, MarshalAs(UnmanagedType.LPArray, SizeConst = 3)] double[] dir, IntPtr uid)
@@ -546,7 +546,7 @@ namespace DraveVia
             Object ln = this.Nodes.ObjectOf(uid);
             Logger.FrustumFunctionCall(this, LineDirectionMethod, ln);
             fFrustumDelegates.LineDirection(out vector, ln);
-            Array.Copy(vector.ToArray(), (Array)dir, 3);
+            Array.Copy(vector.ToArray(), dir, 3);
             Logger.FrustumFunctionLeave(this, LineDirectionMethod, null, vector, ln);
         }
         internal void circle_center_internal([Out, MarshalAs(UnmanagedType.LPArray, SizeConst = 3)] double[] pt, IntPtr uid)
@@ -556,7 +556,7 @@ namespace DraveVia
             Object cn = this.Nodes.ObjectOf(uid);
             Logger.FrustumFunctionCall(this, CircleCenterMethod, cn);
             fFrustumDelegates.CircleCenter(out position, cn);
-            Array.Copy(position.ToArray(), (Array)pt, 3);
+            Array.Copy(position.ToArray(), pt, 3);
             Logger.FrustumFunctionLeave(this, CircleCenterMethod, null, position, cn);
         }
         internal void circle_axis_internal([Out, MarshalAs(UnmanagedType.LPArray, SizeConst = 3)] double[] ax, IntPtr uid)
@@ -566,7 +566,7 @@ namespace DraveVia
             Object cn = this.Nodes.ObjectOf(uid);
             Logger.FrustumFunctionCall(this, CircleAxisMethod, cn);
             fFrustumDelegates.CircleAxis(out vector, cn);
-            Array.Copy(vector.ToArray(), (Array)ax, 3);
+            Array.Copy(vector.ToArray(), ax, 3);
             Logger.FrustumFunctionLeave(this, CircleAxisMethod, null, vector, cn);
         }
         /// <summary>
@@ -588,7 +588,7 @@ namespace DraveVia
             Object pn = this.Nodes.ObjectOf(uid);
             Logger.FrustumFunctionCall(this, PlaneNormalMethod, pn);
             fFrustumDelegates.PlaneNormal(out normal, pn);
-            Array.Copy(normal.ToArray(), (Array)dir, 3);
+            Array.Copy(normal.ToArray(), dir, 3);
             Logger.FrustumFunctionLeave(this, PlaneNormalMethod, null, normal, pn);
         }
         internal void plane_point_internal([Out, MarshalAs(UnmanagedType.LPArray, SizeConst = 3)] double[] pt, IntPtr uid)
@@ -598,7 +598,7 @@ namespace DraveVia
             Object pn = this.Nodes.ObjectOf(uid);
             Logger.FrustumFunctionCall(this, PlanePointMethod, pn);
             fFrustumDelegates.PlanePoint(out position, pn);
-            Array.Copy(position.ToArray(), (Array)pt, 3);
+            Array.Copy(position.ToArray(), pt, 3);
             Logger.FrustumFunctionLeave(this, PlanePointMethod, null, position, pn);
         }
         internal void cylinder_center_internal([Out, MarshalAs(UnmanagedType.LPArray, SizeConst = 3)] double[] pt, IntPtr uid)
@@ -608,7 +608,7 @@ namespace DraveVia
             Object cn = this.Nodes.ObjectOf(uid);
             Logger.FrustumFunctionCall(this, CylinderCenterMethod, cn);
             fFrustumDelegates.CylinderCenter(out position, cn);
-            Array.Copy(position.ToArray(), (Array)pt, 3);
+            Array.Copy(position.ToArray(), pt, 3);
             Logger.FrustumFunctionLeave(this, CylinderCenterMethod, null, position, cn);
         }
         internal void cylinder_axis_internal([Out, MarshalAs(UnmanagedType.LPArray, SizeConst = 3)] double[] ax, IntPtr uid)
@@ -618,7 +618,7 @@ namespace DraveVia
             Object cn = this.Nodes.ObjectOf(uid);
             Logger.FrustumFunctionCall(this, CylinderAxisMethod, cn);
             fFrustumDelegates.CylinderAxis(out axis, cn);
-            Array.Copy(axis.ToArray(), (Array)ax, 3);
+            Array.Copy(axis.ToArray(), ax, 3);
             Logger.FrustumFunctionLeave(this, CylinderAxisMethod, null, axis, cn);
         }
         internal double cylinder_radius_internal(IntPtr uid)
@@ -637,7 +637,7 @@ namespace DraveVia
             Object sn = this.Nodes.ObjectOf(uid);
             Logger.FrustumFunctionCall(this, SphereCenterMethod, sn);
             fFrustumDelegates.SphereCenter(out position, sn);
-            Array.Copy(position.ToArray(), (Array)pt, 3);
+            Array.Copy(position.ToArray(), pt, 3);
             Logger.FrustumFunctionLeave(this, SphereCenterMethod, null, position, sn);
         }
         internal double sphere_radius_internal(IntPtr uid)

@@ -171,10 +171,8 @@ namespace DraveVia
                 }
                 if (gensurf_data.GenSurfDataMask.HasFlag(GeneratedSurfaceDataMask.Direction))
                 {
-                    var dir = new double[3];
-                    // The fresh array above is replaced at once; dir refers to marshaled.direction
-                    // itself, so it must hold three elements.
-                    dir = marshaled.direction;
+                    // dir refers to marshaled.direction itself, so it must hold three elements.
+                    var dir = marshaled.direction;
 
                     gensurf_data.Direction.X = dir[0];
                     gensurf_data.Direction.Y = dir[1];

@@ -5,9 +5,6 @@ using System.Runtime.InteropServices; // DllImport; StructLayout; UnmanagedType;
 using System.Xml;
 using System.Diagnostics.CodeAnalysis;
 using System.Collections.Generic; // Dictionary needed for XmlIdDictionary.
-
-// nint is for pointers (IntPtr==native int)
-using nint = System.IntPtr;
 //</CodeKitSection>
 
 namespace DraveVia

@@ -474,7 +474,7 @@ namespace DraveVia
                 fwrite_function_internal = Marshal.GetFunctionPointerForDelegate(fwrite_delegate);
                 fflush_function_internal = Marshal.GetFunctionPointerForDelegate(fflush_delegate);
 
-                file_internal = (IntPtr) 1;
+                file_internal = 1;
             }
         }
 

@@ -99,7 +99,7 @@ namespace DraveVia {
 
 		private Kind? KindOf(object obj) {
 			Kind kind;
-			return obj != null && kinds.TryGetValue(obj, out kind) ? kind : (Kind?) null;
+			return obj != null && kinds.TryGetValue(obj, out kind) ? kind : null;
 		}
 
 		private bool IsNullOr(object obj, params Kind[] allowed) {

@@ -163,41 +163,41 @@ namespace DraveVia {
 
 		//ControlPointBSSplineDataArrayLengths
 		private static void ValidControlPointBSArrayLengths(
-			DCM3.ControlPointBSSplineDataArrayLengths controlPointArrayLegths,
+			DCM3.ControlPointBSSplineDataArrayLengths controlPointArrayLengths,
 			ref DCM3.BSData newBSData)
 		{
-			if (controlPointArrayLegths.HasCPN) {
+			if (controlPointArrayLengths.HasCPN) {
 				if (newBSData.DataMask.HasFlag(DCM3.BSDataMask.CPGNodes)) {
 					NullAndBSLengthDiffers(
-						controlPointArrayLegths.CPN,
+						controlPointArrayLengths.CPN,
 						newBSData.CPGNodes,
 						DCM3.BSDataMask.CPGNodes
 					);
 				}
 				if (newBSData.DataMask.HasFlag(DCM3.BSDataMask.CPFreedoms)) {
 					NullAndBSLengthDiffers(
-						controlPointArrayLegths.CPN,
+						controlPointArrayLengths.CPN,
 						newBSData.CPFreedoms,
 						DCM3.BSDataMask.CPFreedoms
 					);
 				}
 				if (newBSData.DataMask.HasFlag(DCM3.BSDataMask.CPWeights)) {
 					NullAndBSLengthDiffers(
-						controlPointArrayLegths.CPN,
+						controlPointArrayLengths.CPN,
 						newBSData.CPWeights,
 						DCM3.BSDataMask.CPWeights
 					);
 				}
 				if (newBSData.DataMask.HasFlag(DCM3.BSDataMask.CPVectors)) {
 					NullAndBSLengthDiffers(
-						controlPointArrayLegths.CPVectors,
+						controlPointArrayLengths.CPVectors,
 						newBSData.CPVectors,
 						DCM3.BSDataMask.CPVectors
 					);
 				}
 				if (newBSData.DataMask.HasFlag(DCM3.BSDataMask.KnotVector)) {
 					NullAndBSLengthDiffers(
-						controlPointArrayLegths.CPKnotVector,
+						controlPointArrayLengths.CPKnotVector,
 						newBSData.KnotVector,
 						DCM3.BSDataMask.KnotVector
 					);

@@ -162,7 +162,7 @@ namespace DraveVia.Tests
         public void ARayDragMovesThePointOfTheGeometryOntoTheRay()
         {
             var app = new App();
-            using var dcm = EvaluationTests.Model(app, out var p1, out var p2, out var d);
+            using var dcm = EvaluationTests.Model(app, out var p1, out var p2, out _);
             var p3 = new Shape("p3", DCM3.GType.Point, 1, 1, 1);
             dcm.AddG(p3);
 

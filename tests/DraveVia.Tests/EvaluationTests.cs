@@ -140,7 +140,7 @@ namespace DraveVia.Tests
         public void EvaluationReportsWhatItMeasuredAgainstTheValues()
         {
             var app = new App();
-            using var dcm = Model(app, out var p1, out var p2, out var d);
+            using var dcm = Model(app, out var p1, out _, out _);
             var p3 = new Shape("p3", DCM3.GType.Point, 0, 0, 2);
             dcm.AddG(p3);
             dcm.AddD(new Dim("far", DCM3.DType.Distance, 3), p1, p3);
@@ -156,7 +156,7 @@ namespace DraveVia.Tests
         public void ReEvaluationReportsOnlyWhatChanged()
         {
             var app = new App();
-            using var dcm = Model(app, out var p1, out var p2, out var d);
+            using var dcm = Model(app, out _, out var p2, out var d);
             Assert.Equal(DCM3.SolveType.Full, dcm.NextReEvaluateType());
             dcm.Evaluate(Standard);
             app.Told.Clear();
@@ -196,7 +196,7 @@ namespace DraveVia.Tests
         public void AMissingCallbackIsReportedOnceAnEvaluation()
         {
             var app = new App();
-            using var dcm = Model(app, out var p1, out var p2, out var d);
+            using var dcm = Model(app, out _, out _, out var d);
             var frustum = app.Frustum();
             frustum.PointPoint = null;
             dcm.Frustum = frustum;
