@@ -355,9 +355,9 @@ namespace DraveVia
 				object[] aovPositionalArgs = new object[2] { state, null };
 				
 					
-				dynamic retVaReturn = this.reader.ReadFrustum(aovPositionalArgs);
+				dynamic objret = this.reader.ReadFrustum(aovPositionalArgs);
 				theta = (double)aovPositionalArgs[1];
-				return retVaReturn;
+				return objret;
 			}
 
 			public void										TransformationPhi		(DNodeStatus minBeta, DNodeStatus maxBeta, object state)

@@ -70,7 +70,7 @@ namespace DraveVia
                     }
 
                     // Add to remaining_points the points removed at this interpolator
-                    remaining_points += SplineDOFRemoved(InterpTypes != null ? InterpTypes[i] : 0);
+                    remaining_points += SplineDOFRemoved(InterpTypes != null ? InterpTypes[i] : BSIType.Coi);
                 }
 
                 // Since we continue the "round up" logic along to the end, we want to

@@ -1,5 +1,3 @@
-using System;
-
 namespace DraveVia {
 	internal class ThrowIf {
 		/// <summary>
