@@ -222,8 +222,7 @@ namespace DraveVia
             // The solver writes a 4x4 transform, 16 doubles, into this buffer.
             double[] t_mat = new double[16];
             // This overload discards the two offsets that the solver also reports.
-            double t_if1_offset, t_if2_offset;
-            var ts = DCM3_enquire_transform2(ds, this.Nodes.PointerOf(gn), t_mat, out t_if1_offset, out t_if2_offset);
+            var ts = DCM3_enquire_transform2(ds, this.Nodes.PointerOf(gn), t_mat, out _, out _);
             mat = new TransformMatrix(t_mat);
             Logger.FunctionLeave(this, EnquireTransformMethod, ts, gn, mat);
             return ts;
