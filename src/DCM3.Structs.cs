@@ -656,7 +656,8 @@ namespace DraveVia
         public partial struct FrustumDelegates : IJournible
         {
             /// <summary>
-            /// The journal that ReadXml replays answers from, for the replay helpers in DCM3.FrustumRequests.cs.
+            /// The journal that ReadXml replays answers from, for the replay helpers in
+            /// DCM3.FrustumRequests.cs.
             /// Not public, because the journal walks the public fields.
             /// </summary>
             internal JournalXmlReader reader;

@@ -47,8 +47,9 @@ namespace DraveVia
         /// <summary>
         /// Takes the answer recorded for the next callback, in call order: args holds the
         /// callback's arguments in the order of its parameters, and the slots of its out and ref
-        /// parameters are filled with the values recorded; the result recorded is returned. A node recorded in such a
-        /// slot comes back as the object that this run passed where the journal had its id.
+        /// parameters are filled with the values recorded; the result recorded is returned. A node
+        /// recorded in such a slot comes back as the object that this run passed where the journal
+        /// had its id.
         /// </summary>
         public dynamic ReadFrustum(params object[] args)
         {
